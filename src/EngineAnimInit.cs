@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class EngineAnimInit : MonoBehaviour
+{
+    public EngineAnimInit() { }
+
+	void Awake ()
+    {
+        this.transform.eulerAngles = new Vector3(270, this.transform.eulerAngles.y, this.transform.eulerAngles.z);
+	}
+}

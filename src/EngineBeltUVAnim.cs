@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class EngineBeltUVAnim : MonoBehaviour
+{
+    public EngineBeltUVAnim() { }
+
+	void Update ()
+    {
+        float value = Time.time * 1.5f;
+
+        renderer.material.mainTextureOffset = new Vector2(value, 0.9f);
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class EngineInit : MonoBehaviour
+{
+    public EngineInit() { }
+
+}

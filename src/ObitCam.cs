@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class ObitCam : MonoBehaviour {
+
+	void Start () {
+		
+	}
+	
+	void Update () {
+		
+	}
+}
