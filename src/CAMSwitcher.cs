@@ -42,7 +42,7 @@ public class CAMSwitcher : MonoBehaviour
         if (!GameBrain.legacyMode.menu)
         {
             deactiveAll();
-            Game_Brain.SendMessage("savePrefs");
+            Game_Brain.SendMessage("savePrefs", "CAMSwitcher");
 
             gameObject.SendMessage(camStr, true);
             return camStr;

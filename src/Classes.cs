@@ -1,69 +1,6 @@
 using UnityEngine;
 
 [System.Serializable]
-public class racingCatagory
-{
-
-    [HideInInspector]
-    public string name;
-    public string trackName;
-    public int price;
-    public int levelRequiredToUnlock;
-
-    public float difficultyLevelCap;
-    public float trackDifficultyFactor;
-    public float difficultyAfterCap;
-
-    public float[] prizeCurves;
-    public int[] basePrizeCredits;
-
-    public float burnoutLength;
-    public float followCamDistance = 0.15f;
-
-    public int level;
-
-    public carBaseClass[] cars;
-    public opponentBaseClass[] opponents;
-    [HideInInspector]
-    public int carID;
-    [HideInInspector]
-    public int opponentID;
-
-    public bool purchased;
-    public bool unlocked;
-    public int round;
-    [HideInInspector]
-    public int finalsParticipated;
-    [HideInInspector]
-    public int finalsWon;
-
-    /* * * * * * * * * * * * *
-     * race recordings       *
-     * * * * * * * * * * * * */
-    public int wins;
-
-    [HideInInspector]
-    public int firstofflineRaceCount;
-    [HideInInspector]
-    public int firstoffline;
-    [HideInInspector]
-    public float bestET;
-    [HideInInspector]
-    public float bestRT;
-    [HideInInspector]
-    public float bestTT;
-    [HideInInspector]
-    public float bestSpeed;
-
-    public int raceCount;
-
-    //only used by cars
-    public int r1winCount;
-    public int r2winCount;
-    public int r3winCount;
-}
-
-[System.Serializable]
 public class carBaseClass{
 	public string name;
 	public int prefabID;
@@ -205,11 +142,4 @@ public class Wheel{
 	public float lastEmitTime = 1f;
     public Vector3 wheelVelo = Vector3.zero;
     public Vector3 groundSpeed = Vector3.zero;
-}
-
-[System.Serializable]
-public class LegacyMode
-{
-    public bool menu;
-    public bool racing;
 }

@@ -34,7 +34,7 @@ public class racingCatagory
 	public int[] basePrizeCredits; // base prize €€€ (before any decaying effects)
 	public float[] prizeCurves; // prize balancing
 	public float trackDifficultyFactor; // adjusts opponent's performance based on level
-	public float followCamDistance;
+	public float followCamDistance = 0.15f;
 	public float burnoutLength; // base burnout distance 
 	public float bestET; // best elapsed time (in career)
 	public float bestRT;	// best reaction time
@@ -64,13 +64,7 @@ public class LegacyMode
 	public bool racing;
 }
 
-[System.Serializable]
-public class GameMode
-{
-	public bool singlePlayerQuickRace; 
-	public bool singlePlayerRaceMode; 
-	public bool multiplayerQuickRace; 
-}
+public enum GameMode { menus, singleplayer, multiplayer }
 
 public class Manager : MonoBehaviour
 {

@@ -27,6 +27,7 @@ public class PurchaseManager : MonoBehaviour {
             break;
 
         case Purchase.GoodsType.removeAds:
+            Manager.Instance.removeAdsPurchased = true;
             BannerAds.DeactivateAllAdvertisements(); 
             break;
 

@@ -106,6 +106,7 @@ public class UIController : MonoBehaviour {
     public TweenColor confirmation_bg;
     [HideInInspector]
     public int purchaseConfirmation;
+    public static class PurchaseConfirmation { public const int NO = 0, YES = 1; }
 
     public TweenScale notEnoughCredits_box;
     public TweenColor notEnoughCredits_bg;
@@ -1686,6 +1687,7 @@ public class UIController : MonoBehaviour {
             confirmation_okbtn.transform.localPosition = new Vector3(0f, confirmation_okbtn.transform.localPosition.y, confirmation_okbtn.transform.localPosition.z);
         } else {
             show(confirmation_creditsIcon);
+            show(confirmation_cancelBtn);
             confirmation_okbtn.transform.localPosition = new Vector3(332f, confirmation_okbtn.transform.localPosition.y, confirmation_okbtn.transform.localPosition.z);
         }
 

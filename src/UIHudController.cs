@@ -89,7 +89,7 @@ public class UIHudController : MonoBehaviour
     }
 
     void PauseGame() {
-        if (UIMultiplayerController.Instance.state == UIMultiplayerController.State.noConnection) {
+        if (UIMultiplayerController.Instance.state == UIMultiplayerController.MultiplayerState.Inactive) {
             pausePopupHeadingLabel.text = "PAUSED";
             // stop game
             Time.timeScale = 0;

@@ -101,6 +101,7 @@ public class UIRaceInfoPanel : MonoBehaviour
 			NGUITools.SetActive(creditsDisplay, false);
 		} else {
 			NGUITools.SetActive(tapToContinueLabel, true);
+			NGUITools.SetActive(creditsDisplay, true);
 				
 			SetContinueButtonsEnabled(true);
 		}

@@ -175,13 +175,13 @@ public class VehicleEngineOpponent : MonoBehaviour {
 		groundShadow.transform.eulerAngles=new Vector3(shadowHeightIndicator.eulerAngles.x,groundShadow.transform.eulerAngles.y,shadowHeightIndicator.eulerAngles.z);			
 	}
 	/// <summary>
-	/// Makes no change unless all three mesh references are set. The rigged type shows the original
+	/// Makes no change unless all three mesh references are set. The original type shows the original
 	/// mesh and body, and any other type shows the alternate mesh.
 	/// </summary>
 	public void SwitchMeshType(VehicleEnginePlayer.meshType mesh)
 	{
 		if(altMesh != null && originalMesh != null && originalBody != null){
-			if(mesh == VehicleEnginePlayer.meshType.rigged)
+			if(mesh == VehicleEnginePlayer.meshType.original)
 		  	{
 				originalMesh.SetActive(true);
 				originalBody.enabled = true;

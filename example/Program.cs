@@ -1,0 +1,94 @@
+// The start: does the host's part. Registers the scenes, loads the loader scene, runs frames in real time and
+// reads typed lines that stand in for touches. See README.md for the commands.
+using System;
+using System.Collections.Concurrent;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+
+public static class Program
+{
+	public static int Main(string[] args)
+	{
+		System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
+		ConcurrentQueue<string> lines = new ConcurrentQueue<string>();
+		Thread reader = new Thread(() => {
+			string line;
+			while ((line = Console.ReadLine()) != null)
+				lines.Enqueue(line);
+			lines.Enqueue("quit");
+		});
+		reader.IsBackground = true;
+		reader.Start();
+
+		Scenes.Register();
+		Engine.LoadScene("loader");
+		float waitUntil = 0f;
+		DateTime last = DateTime.UtcNow;
+		while (true) {
+			string line;
+			if (Time.realtimeSinceStartup >= waitUntil && lines.TryDequeue(out line)) {
+				float seconds;
+				if (line.StartsWith("wait ") && float.TryParse(line.Substring(5), out seconds))
+					waitUntil = Time.realtimeSinceStartup + seconds;
+				else if (!Command(line))
+					break;
+			}
+			Engine.Frame();
+			int sleep = (int)(Engine.frameTime * 1000 - (DateTime.UtcNow - last).TotalMilliseconds);
+			if (sleep > 0)
+				Thread.Sleep(sleep);
+			last = DateTime.UtcNow;
+		}
+		Engine.Quit();
+		return 0;
+	}
+
+	// One typed line: "<object> <message>", "click|press|release <object>", "drag <dx> <dy>",
+	// "swipe <direction> <velocity>", "screen", "wait <seconds>" (handled above) or "quit". False ends the run.
+	public static bool Command(string line)
+	{
+		string[] w = line.Trim().Split(new[] { ' ' }, 2);
+		if (w[0] == "" || w[0].StartsWith("#"))
+			return true;
+		if (w[0] == "quit")
+			return false;
+		if (w[0] == "screen") {
+			Console.Write(Screen());
+			return true;
+		}
+		if (w.Length < 2) {
+			Console.WriteLine("? " + line);
+			return true;
+		}
+		if (w[0] == "drag" || w[0] == "swipe") {
+			string[] a = w[1].Split(' ');
+			float x = a.Length > 1 ? float.Parse(a[1]) : 0f;
+			if (w[0] == "drag")
+				FingerGestures.ReportDrag(Vector2.zero, new Vector2(float.Parse(a[0]), x));
+			else
+				FingerGestures.ReportSwipe(Vector2.zero, (FingerGestures.SwipeDirection)Enum.Parse(typeof(FingerGestures.SwipeDirection), a[0], true), x);
+			return true;
+		}
+		GameObject target = GameObject.Find(w[0] == "click" || w[0] == "press" || w[0] == "release" ? w[1] : w[0]);
+		if (target == null)
+			Console.WriteLine("no active object " + line);
+		else if (w[0] == "click")
+			UICamera.Click(target);
+		else if (w[0] == "press" || w[0] == "release")
+			UICamera.Press(target, w[0] == "press");
+		else
+			target.SendMessage(w[1], SendMessageOptions.DontRequireReceiver);
+		return true;
+	}
+
+	// The active labels with their text, one a line.
+	public static string Screen()
+	{
+		StringBuilder s = new StringBuilder();
+		foreach (UILabel l in UnityEngine.Object.FindObjectsOfType(typeof(UILabel)))
+			if (!string.IsNullOrEmpty(l.text))
+				s.Append(l.gameObject.name).Append(": ").Append(l.text.Replace("\n", " | ")).Append('\n');
+		return s.ToString();
+	}
+}

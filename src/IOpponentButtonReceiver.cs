@@ -1,0 +1,4 @@
+public interface IOpponentButtonReceiver
+{
+    void OnOpponentButtonPressed(MultiplayerOpponentInfo sender);
+}

@@ -1,0 +1,5 @@
+public enum MultiplayerLaneId
+{
+    Left = 0,
+    Right = 1,
+}

@@ -1,0 +1,7 @@
+public enum button
+{
+    normal,
+    disabled,
+    buyable,
+    purchased,
+}

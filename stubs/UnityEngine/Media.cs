@@ -1,0 +1,195 @@
+// Stand-in for UnityEngine rendering, sound and animation types: values kept, nothing drawn or played.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+
+	public class Texture : Object
+	{
+		public int width, height;
+		public float mipMapBias;
+	}
+
+	public class Texture2D : Texture
+	{
+		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+	}
+
+	public class Shader : Object
+	{
+		public static Shader Find(string name) { Shader s = new Shader(); s.name = name; return s; }
+	}
+
+	public class Material : Object
+	{
+		public Shader shader;
+		public Color color = Color.white;
+		public Texture mainTexture;
+		public Vector2 mainTextureOffset, mainTextureScale = Vector2.one;
+		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
+		public Material(Material source)
+		{
+			shader = source.shader; color = source.color; mainTexture = source.mainTexture;
+			mainTextureOffset = source.mainTextureOffset; mainTextureScale = source.mainTextureScale; name = source.name;
+		}
+	}
+
+	public class Mesh : Object
+	{
+		public Vector3[] vertices = new Vector3[0], normals = new Vector3[0];
+		public Vector4[] tangents = new Vector4[0];
+		public Vector2[] uv = new Vector2[0];
+		public Color[] colors = new Color[0];
+		public int[] triangles = new int[0];
+		public void Clear() { vertices = new Vector3[0]; normals = new Vector3[0]; tangents = new Vector4[0]; uv = new Vector2[0]; colors = new Color[0]; triangles = new int[0]; }
+	}
+
+	public class MeshFilter : Component
+	{
+		public Mesh sharedMesh;
+		public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
+	}
+
+	// Like Unity, `material`/`materials` hand out this renderer's own copies of the shared materials on first use.
+	public class Renderer : Component
+	{
+		public bool enabled = true;
+		public Material[] sharedMaterials = new Material[0];
+		[NonSerialized] bool own;
+		public Material sharedMaterial
+		{
+			get { return sharedMaterials.Length > 0 ? sharedMaterials[0] : null; }
+			set { if (sharedMaterials.Length == 0) sharedMaterials = new Material[1]; sharedMaterials[0] = value; }
+		}
+		public Material[] materials
+		{
+			get
+			{
+				if (!own) { own = true; for (int i = 0; i < sharedMaterials.Length; i++) if (sharedMaterials[i] != null) sharedMaterials[i] = new Material(sharedMaterials[i]); }
+				return sharedMaterials;
+			}
+			set { sharedMaterials = value ?? new Material[0]; own = true; }
+		}
+		public Material material
+		{
+			get { if (sharedMaterials.Length == 0) sharedMaterials = new Material[] { new Material((Shader)null) }; return materials[0]; }
+			set { sharedMaterial = value; }
+		}
+		public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
+	}
+	public class MeshRenderer : Renderer { }
+	public class ParticleRenderer : Renderer { }
+
+	public class ParticleEmitter : Component
+	{
+		public bool emit = true;
+		public float minSize = 0.1f, maxSize = 0.1f, minEnergy = 3f, maxEnergy = 3f;
+		public Vector3 localVelocity, worldVelocity;
+		public int particleCount;
+		public void Emit() { particleCount++; }
+		public void Emit(int count) { particleCount += count; }
+		public void Emit(Vector3 pos, Vector3 velocity, float size, float energy, Color color) { particleCount++; }
+		public void ClearParticles() { particleCount = 0; }
+	}
+
+	public class Camera : Behaviour
+	{
+		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
+		public static Camera main
+		{
+			get
+			{
+				foreach (Object o in FindObjectsOfType(typeof(Camera))) { Camera c = (Camera)o; if (c.enabled && c.gameObject.tag == "MainCamera") return c; }
+				return null;
+			}
+		}
+	}
+
+	public class Light : Behaviour
+	{
+		public Color color = Color.white;
+		public float intensity = 1f, range = 10f;
+	}
+
+	public class AudioClip : Object
+	{
+		public float length;
+	}
+
+	public class AudioSource : Behaviour
+	{
+		public AudioClip clip;
+		public bool loop, playOnAwake = true, mute;
+		public float volume = 1f, pitch = 1f, minDistance = 1f, maxDistance = 500f;
+		[NonSerialized] bool playing;
+		public bool isPlaying { get { return playing; } }
+		public void Play() { playing = clip != null; Debug.Log("AudioSource.Play " + (clip != null ? clip.name : "(no clip)") + " on " + name); }
+		public void Stop() { playing = false; }
+		public void Pause() { playing = false; }
+		public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
+		public void PlayOneShot(AudioClip c, float volumeScale) { Debug.Log("AudioSource.PlayOneShot " + (c != null ? c.name : "(no clip)") + " on " + name); }
+		internal override void OnEngineEnable() { if (playOnAwake && clip != null) Play(); }
+		internal override void OnEngineDisable() { playing = false; }
+	}
+
+	[Serializable]
+	public class AnimationState
+	{
+		public string name;
+		public float speed = 1f, time, weight, length = 1f;
+		public bool enabled;
+		public WrapMode wrapMode;
+	}
+
+	public class Animation : Behaviour, IEnumerable
+	{
+		public bool playAutomatically = true;
+		public WrapMode wrapMode;
+		public List<AnimationState> states = new List<AnimationState>();
+		public List<string> queue = new List<string>();
+		public AnimationState this[string name]
+		{
+			get
+			{
+				foreach (AnimationState s in states) if (s.name == name) return s;
+				AnimationState n = new AnimationState { name = name };
+				states.Add(n);
+				return n;
+			}
+		}
+		public bool isPlaying { get { foreach (AnimationState s in states) if (s.enabled) return true; return false; } }
+		public bool IsPlaying(string name) { foreach (AnimationState s in states) if (s.name == name) return s.enabled; return false; }
+		public bool Play(string name) { return Play(name, PlayMode.StopSameLayer); }
+		public bool Play(string name, PlayMode mode)
+		{
+			foreach (AnimationState s in states) s.enabled = false;
+			queue.Clear();
+			AnimationState st = this[name];
+			st.enabled = true;
+			st.weight = 1f;
+			return true;
+		}
+		public AnimationState PlayQueued(string name) { return PlayQueued(name, QueueMode.CompleteOthers); }
+		public AnimationState PlayQueued(string name, QueueMode mode) { if (mode == QueueMode.PlayNow) Play(name); else queue.Add(name); return this[name]; }
+		public AnimationState CrossFadeQueued(string name, float fadeLength, QueueMode mode) { return PlayQueued(name, mode); }
+		public void CrossFade(string name) { Play(name); }
+		public void Stop() { foreach (AnimationState s in states) { s.enabled = false; s.time = 0; } queue.Clear(); }
+		public void Stop(string name) { AnimationState s = this[name]; s.enabled = false; s.time = 0; }
+		public void Rewind() { foreach (AnimationState s in states) s.time = 0; }
+		public void Rewind(string name) { this[name].time = 0; }
+		public IEnumerator GetEnumerator() { return states.ToArray().GetEnumerator(); }
+	}
+
+	public static class Gizmos
+	{
+		public static Color color = Color.white;
+		public static void DrawSphere(Vector3 center, float radius) { }
+		public static void DrawWireSphere(Vector3 center, float radius) { }
+		public static void DrawLine(Vector3 from, Vector3 to) { }
+	}
+}
