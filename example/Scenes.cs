@@ -8,12 +8,15 @@ using UnityEngine;
 
 public static class Scenes
 {
-	public const int ClassCount = 8, CarsPerClass = 6, OpponentsPerClass = 4;
+	public const int ClassCount = 8, CarsPerClass = 6, OpponentsPerClass = 4, Pips = 18;
 
 	static readonly Dictionary<string, int> sizes = new Dictionary<string, int> {
 		{ "splashes", 3 }, { "wheels", 4 }, { "frontWheels", 2 }, { "rearWheels", 2 }, { "drivingCams", 4 },
 		{ "spawnPoint", 4 }, { "scoreboard_reaction", 2 }, { "classButtons", ClassCount },
 		{ "garage_carButtons", CarsPerClass }, { "colours", 10 }, { "checkboxes", 4 }, { "skidSmokeMaterials", 2 },
+		{ "enginePips", Pips }, { "superchargerPips", Pips }, { "tirePips", Pips },
+		{ "preview_enginePips", Pips }, { "preview_superchargerPips", Pips }, { "preview_tirePips", Pips },
+		{ "labels", 5 }, { "anims", 5 },
 	};
 
 	// Components that the scene holds once: a field of one of these types points at the scene's object.
@@ -44,9 +47,13 @@ public static class Scenes
 	{
 		Begin(false);
 		Make("LightTree", null, typeof(LightTreeController));
-		Make("_multiplayer", null, typeof(PhotonView), typeof(UIMultiplayerController));
+		GameObject multiplayer = Make("_multiplayer", null, typeof(PhotonView), typeof(UIMultiplayerController));
+		// The lobby's opponent panel (a prefab in the game): copied once per other player, so its type is not shared.
+		GameObject lobbyTemplate = Make("lobbyTemplate", multiplayer.transform);
+		Fill(lobbyTemplate.AddComponent<UIPlayerInfoPanel>(), lobbyTemplate, 0);
+		multiplayer.GetComponent<UIMultiplayerController>().lobbyTemplate = lobbyTemplate;
 		Make("multiplayerHUDMessage", null, typeof(UIMultiplayerHUDMessage));
-		Make("gameServices", null, typeof(GameServices));
+		Make("gameServices", null, typeof(GameServices)).GetComponent<GameServices>().achievements = Achievements();
 		Make("purchaseManager", null, typeof(PurchaseManager)).GetComponent<PurchaseManager>().items = Items();
 		GameObject skid = Make("skidmarks", null, typeof(MeshFilter), typeof(MeshRenderer), typeof(Skidmarks));
 		Make("smoke", skid.transform, typeof(ParticleEmitter), typeof(ParticleRenderer));
@@ -59,12 +66,40 @@ public static class Scenes
 		cams.storeCam = Make("storeCam", cams.transform, typeof(Camera), typeof(CAMStore));
 		cams.multiplayerMenuCam = Make("multiplayerMenuCam", cams.transform, typeof(Camera), typeof(CAMStore));
 		cams.multiplayerIntroCam = Make("CAM_multiplayerIntro", cams.transform, typeof(Camera), typeof(CAM_multiplayerIntro)).GetComponent<CAM_multiplayerIntro>();
-		foreach (Camera c in cams.GetComponentsInChildren<Camera>())
-			c.gameObject.SetActive(false);
-		Make("_interface", null, typeof(UIController));
+		UIController ui = Make("_interface", null, typeof(UIController)).GetComponent<UIController>();
 		GameObject manager = Make("_manager", null, typeof(Manager));
+		manager.GetComponent<Manager>().removeAdsPrice = 5000;
 		manager.GetComponent<Manager>().classes = ClassData();
 		FillScene();
+		MenuParts(ui);
+		// The lobby panel holds the opponent list and its message.
+		UIMultiplayerController mp = multiplayer.GetComponent<UIMultiplayerController>();
+		mp.lobbyMenu.opponentList = mp.opponentListParent.gameObject;
+		mp.opponentListParent.transform.parent = mp.opponentsLabelMessage.transform.parent = mp.lobbyMenu.transform;
+		// The credits animation (a prefab in the game) shows the amount on its label.
+		new GameObject("amount").AddComponent<UILabel>().transform.parent = ui.addCreditsAnimPrefab.transform;
+		foreach (Camera c in cams.GetComponentsInChildren<Camera>())
+			c.gameObject.SetActive(false);
+	}
+
+	// What the menus' scene objects carry: the options checkboxes' messages, the tutorial overlays stepping on,
+	// the garage's upgrades button around its label, and the helmet sprites.
+	static void MenuParts(UIController ui)
+	{
+		string[] boxes = { "gamecenterCHECKBOX", "helpCHECKBOX", "soundCHECKBOX", "vibrationCHECKBOX" };
+		for (int i = 0; i < boxes.Length; i++) {
+			ui.checkboxes[i].eventReceiver = ui.gameObject;
+			ui.checkboxes[i].functionName = boxes[i];
+		}
+		GameObject[] overlays = { ui.tutorial, ui.tutorialB, ui.tutorialC };
+		for (int i = 0; i < overlays.Length; i++)
+			overlays[i].AddComponent<TutorialController>().nextTutorial = i + 1 < overlays.Length ? overlays[i + 1] : null;
+		GameObject upgrades = Make("upgradesBTN", ui.transform, typeof(BoxCollider), typeof(UIButtonMessage));
+		upgrades.GetComponent<UIButtonMessage>().target = ui.gameObject;
+		upgrades.GetComponent<UIButtonMessage>().functionName = "upgrades_open";
+		ui.upgrades_btntext.transform.parent = upgrades.transform;
+		for (int i = 0; i < 10; i++)
+			ui.helmetAtlases[0].spriteList.Add(new UIAtlas.Sprite { name = i.ToString("00") });
 	}
 
 	static void FillScene()
@@ -132,13 +167,18 @@ public static class Scenes
 		if (name == "Game_Brain")
 			return GameObject.Find("_manager");
 		if (t == typeof(GameObject))
-			return Make(name, owner.transform, typeof(MeshRenderer), name.StartsWith("flameLight") ? typeof(Light) : typeof(MeshFilter));
+			return Make(name, owner.transform, typeof(MeshRenderer), prefab ? typeof(MeshFilter) : typeof(BoxCollider),
+				name.StartsWith("flameLight") ? typeof(Light) : name == "loading" ? typeof(TweenColor) : typeof(MeshFilter));
 		if (t == typeof(Transform))
 			return Make(name, prefab ? owner.transform : null).transform;
 		if (typeof(Component).IsAssignableFrom(t)) {
 			if (useShared && shared.TryGetValue(t, out c) && c != null)
 				return c;
 			c = new GameObject(name).AddComponent(t);
+			if (!prefab)
+				c.gameObject.AddComponent<BoxCollider>();
+			if (c is UIImageButton)
+				((UIImageButton)c).target = c.gameObject.AddComponent<UISprite>();
 			c.transform.parent = owner.transform;
 			Fill(c, c.gameObject, depth + 1);
 			return c;
@@ -176,6 +216,15 @@ public static class Scenes
 		items.Add(new Purchase { name = "remove ads", type = Purchase.iapType.nonConsumable, productIdentifier = "remove_ads", goodsType = Purchase.GoodsType.removeAds });
 		items.Add(new Purchase { name = "unlock everything", type = Purchase.iapType.nonConsumable, productIdentifier = "unlock_everything", goodsType = Purchase.GoodsType.unlockEverything });
 		return items;
+	}
+
+	// One Play Games achievement per racing class, as GameServices unlocks them for purchased classes.
+	static List<GameServices.Achievement> Achievements()
+	{
+		List<GameServices.Achievement> list = new List<GameServices.Achievement>();
+		for (int i = 0; i < ClassCount; i++)
+			list.Add(new GameServices.Achievement { name = "CLASS" + i, playGameServicesId = "ACHIEVEMENT_CLASS" + i + "_ID" });
+		return list;
 	}
 
 	// Class data in its plainest form: eight classes of six cars each, prices rising with the class.
@@ -240,7 +289,17 @@ public static class Scenes
 			for (int o = 0; o < OpponentsPerClass; o++)
 				Resources.Register(k + " NPC" + o.ToString("00"), OpponentCar);
 		}
-		Resources.Register("garage prefab", () => Prefab("garage prefab", typeof(GarageController)));
+		Resources.Register("garage prefab", Garage);
+	}
+
+	// The garage: its trailer and truck parts are painted, so each renderer has a material.
+	static GameObject Garage()
+	{
+		GarageController garage = Prefab("garage prefab", typeof(GarageController)).GetComponent<GarageController>();
+		foreach (GameObject[] parts in new[] { garage.trailer_parts, garage.truck_parts })
+			foreach (GameObject part in parts)
+				part.renderer.sharedMaterial = new Material(Shader.Find("Diffuse")) { name = part.name };
+		return garage.gameObject;
 	}
 
 	static GameObject Prefab(string name, params Type[] components)
