@@ -1,5 +1,5 @@
-// The start: does the host's part. Registers the scenes, loads the loader scene, runs frames in real time and
-// reads typed lines that stand in for touches. See README.md for the commands.
+// The start: does the host's part. Registers the scenes, loads the loader scene, runs frames in real time (GAME_SPEED
+// times faster when set) and reads typed lines that stand in for touches. See README.md for the commands.
 using System;
 using System.Collections.Concurrent;
 using System.Text;
@@ -23,7 +23,9 @@ public static class Program
 
 		Scenes.Register();
 		Engine.LoadScene("loader");
-		float waitUntil = 0f;
+		float waitUntil = 0f, speed;
+		if (!float.TryParse(Environment.GetEnvironmentVariable("GAME_SPEED"), out speed) || speed <= 0f)
+			speed = 1f;
 		DateTime last = DateTime.UtcNow;
 		while (true) {
 			string line;
@@ -35,7 +37,7 @@ public static class Program
 					break;
 			}
 			Engine.Frame();
-			int sleep = (int)(Engine.frameTime * 1000 - (DateTime.UtcNow - last).TotalMilliseconds);
+			int sleep = (int)(Engine.frameTime * 1000 / speed - (DateTime.UtcNow - last).TotalMilliseconds);
 			if (sleep > 0)
 				Thread.Sleep(sleep);
 			last = DateTime.UtcNow;

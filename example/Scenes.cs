@@ -16,7 +16,7 @@ public static class Scenes
 		{ "garage_carButtons", CarsPerClass }, { "colours", 10 }, { "checkboxes", 4 }, { "skidSmokeMaterials", 2 },
 		{ "enginePips", Pips }, { "superchargerPips", Pips }, { "tirePips", Pips },
 		{ "preview_enginePips", Pips }, { "preview_superchargerPips", Pips }, { "preview_tirePips", Pips },
-		{ "labels", 5 }, { "anims", 5 },
+		{ "labels", 5 }, { "anims", 5 }, { "flameFrames", 14 },
 	};
 
 	// Components that the scene holds once: a field of one of these types points at the scene's object.
@@ -27,8 +27,8 @@ public static class Scenes
 
 	public static void Register()
 	{
-		Engine.RegisterLayer("player", 10);
-		Engine.RegisterLayer("opponent", 11);
+		Engine.RegisterLayer("player car", 10);
+		Engine.RegisterLayer("NPC car", 11);
 		Engine.RegisterLayer("NPC shute col", 12);
 		Engine.RegisterLayer("16 player funnel", 13);
 		Engine.RegisterScene("loader", BuildLoader);
@@ -76,16 +76,32 @@ public static class Scenes
 		UIMultiplayerController mp = multiplayer.GetComponent<UIMultiplayerController>();
 		mp.lobbyMenu.opponentList = mp.opponentListParent.gameObject;
 		mp.opponentListParent.transform.parent = mp.opponentsLabelMessage.transform.parent = mp.lobbyMenu.transform;
-		// The credits animation (a prefab in the game) shows the amount on its label.
+		// One rematch panel, in the race results; its two buttons carry their labels.
+		UnityEngine.Object.DestroyImmediate(mp.rematchPanel.gameObject);
+		UIMultiplayerRematchPanel rematch = mp.rematchPanel = ui.raceinfoPanel.multiplayerRematchPanel;
+		rematch.nextRoundBtnLabel.transform.parent = rematch.nextRoundButton.transform;
+		new GameObject("takeWinLabel").AddComponent<UILabel>().transform.parent = rematch.takeWinButton.transform;
+		// The credits animation (a prefab in the game) shows the amount on its label and plays its tween.
 		new GameObject("amount").AddComponent<UILabel>().transform.parent = ui.addCreditsAnimPrefab.transform;
+		ui.addCreditsAnimPrefab.AddComponent<TweenScale>().enabled = false;
 		foreach (Camera c in cams.GetComponentsInChildren<Camera>())
 			c.gameObject.SetActive(false);
 	}
 
 	// What the menus' scene objects carry: the options checkboxes' messages, the tutorial overlays stepping on,
-	// the garage's upgrades button around its label, and the helmet sprites.
+	// the garage's upgrades button around its label, the helmet sprites, the pip colours, and dialog boxes that
+	// scale in when played forward and out when played back.
 	static void MenuParts(UIController ui)
 	{
+		ui.enginePipActive = ui.SuperchargerPipActive = ui.tiresPipActive = Color.green;
+		ui.enginePipInactive = ui.SuperchargerPipInactive = ui.tiresPipInactive = Color.grey;
+		ui.pipDisabled = Color.black;
+		ui.pipBlueprinting = Color.blue;
+		foreach (TweenScale box in new[] { ui.confirmation_box, ui.notEnoughCredits_box, ui.upgrades_box }) {
+			box.from = box.transform.localScale = Vector3.zero;
+			box.duration = 0.2f;
+			box.enabled = false;
+		}
 		string[] boxes = { "gamecenterCHECKBOX", "helpCHECKBOX", "soundCHECKBOX", "vibrationCHECKBOX" };
 		for (int i = 0; i < boxes.Length; i++) {
 			ui.checkboxes[i].eventReceiver = ui.gameObject;
@@ -166,9 +182,15 @@ public static class Scenes
 		Component c;
 		if (name == "Game_Brain")
 			return GameObject.Find("_manager");
-		if (t == typeof(GameObject))
-			return Make(name, owner.transform, typeof(MeshRenderer), prefab ? typeof(MeshFilter) : typeof(BoxCollider),
-				name.StartsWith("flameLight") ? typeof(Light) : name == "loading" ? typeof(TweenColor) : typeof(MeshFilter));
+		if (t == typeof(GameObject)) {
+			// Made without Make: a placeholder's components are not the scene's shared ones.
+			GameObject go = new GameObject(name);
+			go.transform.parent = owner.transform;
+			foreach (Type k in new[] { typeof(MeshRenderer), prefab ? typeof(MeshFilter) : typeof(BoxCollider),
+				name.StartsWith("flameLight") ? typeof(Light) : name == "loading" ? typeof(TweenColor) : typeof(MeshFilter) })
+				go.AddComponent(k);
+			return go;
+		}
 		if (t == typeof(Transform))
 			return Make(name, prefab ? owner.transform : null).transform;
 		if (typeof(Component).IsAssignableFrom(t)) {
@@ -320,13 +342,16 @@ public static class Scenes
 		init.spawnPoint = new Transform[4];
 		for (int i = 0; i < 4; i++) {
 			init.spawnPoint[i] = Make("spawnPoint" + i, track.transform).transform;
-			init.spawnPoint[i].position = new Vector3(i % 2 == 0 ? -2f : 2f, 0f, i < 2 ? 0f : -5f);
+			init.spawnPoint[i].position = new Vector3(i % 2 == 0 ? -2f : 2f, 0f, 0f);
 		}
 		Make("finish line", track.transform).transform.position = new Vector3(0f, 0f, 402f);
 		string[] markers = { "cam LookAt", "lookForward null", "cam LookAt reset", "CAM smotth follow pos", "CAM springy pos",
 			"CAM topView lookAt", "CAM topView pos", "CAM driver lookAt", "CAM driver pos 2" };
 		foreach (string m in markers)
 			Make(m, track.transform);
+		// The follow camera looks down the strip (at its end) until it is back behind the 150 ft beam.
+		track.transform.Find("lookForward null").position = new Vector3(0f, 0f, 402f);
+		track.transform.Find("cam LookAt reset").position = new Vector3(0f, 0f, 45.7f);
 		for (int lane = 0; lane < 2; lane++) {
 			GameObject sensor = Make("centreline " + lane, track.transform, typeof(BoxCollider), typeof(CentrelineSensor));
 			sensor.GetComponent<BoxCollider>().isTrigger = true;
@@ -347,21 +372,36 @@ public static class Scenes
 		VehicleEnginePlayer v = car.GetComponent<VehicleEnginePlayer>();
 		v.hasParachute = true;
 		v.hasFlames = true;
+		// Air drag along the strip as the opponent's, so both cars reach the same top speed from the same power.
+		v.dragMultiplier.z = 1f;
+		v.wheels = Wheels(car.transform);
 		Fill(v, car, 0);
-		for (int i = 0; i < v.wheels.Length; i++) {
-			v.wheels[i].collider = Make("wheel" + i, car.transform, typeof(WheelCollider)).GetComponent<WheelCollider>();
-			v.wheels[i].collider.transform.localPosition = new Vector3(i % 2 == 0 ? -0.8f : 0.8f, 0.35f, i < 2 ? 1.4f : -1.4f);
-			v.wheels[i].driveWheel = i >= 2;
-			v.wheels[i].steerWheel = i < 2;
-		}
 		return car;
 	}
 
 	static GameObject OpponentCar()
 	{
 		GameObject car = Car("npc", typeof(NPCSoundController), typeof(VehicleEngineOpponent));
+		car.GetComponent<VehicleEngineOpponent>().wheels = Wheels(car.transform);
 		Fill(car.GetComponent<VehicleEngineOpponent>(), car, 0);
 		return car;
+	}
+
+	// Four wheels at the car's corners, front ones steering, rear ones driving: each collider on a pivot
+	// (the steering knuckle the code turns) carrying the wheel graphic and its tyre.
+	static Wheel[] Wheels(Transform car)
+	{
+		Wheel[] wheels = new Wheel[4];
+		for (int i = 0; i < wheels.Length; i++) {
+			Transform pivot = Make("wheel pivot" + i, car).transform;
+			pivot.localPosition = new Vector3(i % 2 == 0 ? -0.8f : 0.8f, 0.35f, i < 2 ? 1.4f : -1.4f);
+			Wheel w = wheels[i] = new Wheel { driveWheel = i >= 2, steerWheel = i < 2 };
+			w.collider = Make("wheel" + i, car, typeof(WheelCollider)).GetComponent<WheelCollider>();
+			w.collider.transform.position = pivot.position;
+			w.wheelGraphic = Make("wheelGraphic" + i, pivot).transform;
+			w.tireGraphic = Make("tireGraphic" + i, w.wheelGraphic).transform;
+		}
+		return wheels;
 	}
 
 	static GameObject Car(string name, Type sound, Type engine)

@@ -59,7 +59,10 @@ public static class GoogleIAB {
 			List<GooglePurchase> purchases = new List<GooglePurchase>();
 			foreach (string id in owned) purchases.Add(new GooglePurchase { productId = id });
 			List<GoogleSkuInfo> infos = new List<GoogleSkuInfo>();
-			foreach (string sku in skus) infos.Add(new GoogleSkuInfo { productId = sku, price = PriceOf(sku) });
+			foreach (string sku in skus) {
+				string price = PriceOf(sku);
+				if (price != null) infos.Add(new GoogleSkuInfo { productId = sku, price = price });
+			}
 			GoogleIABManager.QuerySucceeded(purchases, infos);
 		});
 	}
@@ -82,11 +85,12 @@ public static class GoogleIAB {
 		});
 	}
 
-	// Catalogue from BILLING_PRICES, e.g. "default=$0.99;credits_1=$1.99" (ids case-insensitive); default "$0.99".
+	// Catalogue from BILLING_PRICES, e.g. "default=$0.99;credits_1=$1.99" (ids case-insensitive); unset: all "$0.99".
+	// Without a default entry, ids not listed are unknown to the store (null).
 	static string PriceOf(string sku) {
-		string price = "$0.99";
+		string price = null;
 		string setting = Environment.GetEnvironmentVariable("BILLING_PRICES");
-		if (string.IsNullOrEmpty(setting)) return price;
+		if (string.IsNullOrEmpty(setting)) return "$0.99";
 		foreach (string entry in setting.Split(';')) {
 			int eq = entry.IndexOf('=');
 			if (eq < 0) continue;

@@ -69,14 +69,10 @@ public static class PlayGameServices {
 		else Debug.Log("PlayGameServices: leaderboard " + leaderboardId + ": no scores");
 	}
 
-	// GPG_LOWER_IS_BETTER: comma-separated parts of board ids ranked lowest first (times); default "BEST_ET".
+	// Boards of times (an id part "ET" or "TIME", e.g. LEADERBOARD_BEST_ET_ID) rank the lowest first.
 	static bool LowerIsBetter(string leaderboardId) {
-		string setting = Environment.GetEnvironmentVariable("GPG_LOWER_IS_BETTER");
-		if (setting == null) setting = "BEST_ET";
-		foreach (string part in setting.Split(',')) {
-			if (part.Trim().Length > 0 && leaderboardId.Contains(part.Trim())) return true;
-		}
-		return false;
+		string[] parts = leaderboardId.Split('_');
+		return Array.IndexOf(parts, "ET") >= 0 || Array.IndexOf(parts, "TIME") >= 0;
 	}
 
 	internal static void Reset() {

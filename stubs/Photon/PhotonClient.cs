@@ -37,8 +37,12 @@ public static class PhotonClient {
 		return true;
 	}
 
-	// The relay's clock in wall-clock seconds (offset measured at connect).
-	public static double Time() { return clock.Elapsed.TotalSeconds + offset; }
+	// The relay's clock in wall-clock seconds (offset measured at connect), GAME_SPEED times faster when the host
+	// runs the game so (default 1).
+	public static double Time() { return Clock(clock) + offset; }
+	static readonly double speed = Speed();
+	static double Speed() { double s; return double.TryParse(Environment.GetEnvironmentVariable("GAME_SPEED"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out s) && s > 0 ? s : 1; }
+	internal static double Clock(Stopwatch w) { return w.Elapsed.TotalSeconds * speed; }
 
 	public static bool Connect(string gameVersion) {
 		if (connected || connecting) { Debug.LogWarning("PhotonNetwork: ConnectUsingSettings: already connected"); return false; }
@@ -75,13 +79,13 @@ public static class PhotonClient {
 			}
 			link = new PhotonLink(tcp, null);
 			link.Start(OnMessage, l => Post(() => { if (l == link) Lost(); }));
-			link.Send("hello", clock.Elapsed.TotalSeconds);
+			link.Send("hello", Clock(clock));
 		}
 	}
 
 	static void OnMessage(PhotonLink l, object[] m) {
 		if ((string)m[0] == "welcome") {
-			double now = clock.Elapsed.TotalSeconds;
+			double now = Clock(clock);
 			m[1] = (double)m[2] + (now - (double)m[1]) / 2 - now;
 		}
 		Post(() => { if (l == link) Handle(m); });
@@ -188,8 +192,9 @@ public static class PhotonClient {
 			if ((p = Find((int)m[1])) != null) Merge(p.customProperties, (Hashtable)m[2]);
 			break;
 		case "rpc":
-			if ((v = View((int)m[2])) == null) Debug.LogWarning("PhotonNetwork: RPC " + m[3] + " for missing PhotonView " + m[2]);
-			else v.ExecuteRpc((string)m[3], (object[])m[4], Find((int)m[1]));
+			if ((v = View((int)m[2])) == null) { Debug.LogWarning("PhotonNetwork: RPC " + m[3] + " for missing PhotonView " + m[2]); break; }
+			Debug.Log("PhotonNetwork: RPC " + m[3] + "(" + string.Join(", ", (object[])m[4]) + ") from actor " + m[1]);
+			v.ExecuteRpc((string)m[3], (object[])m[4], Find((int)m[1]));
 			break;
 		case "ser":
 			if ((v = View((int)m[2])) != null && !v.isMine && v.synchronization != ViewSynchronization.Off) v.Serialize(new PhotonStream(false, (object[])m[3]), Find((int)m[1]));

@@ -1,6 +1,6 @@
 // Stand-in for the Photon server: a relay on loopback, started in-process by the first client that finds none.
 // Rooms hold actors numbered from 1 in join order; it keeps player names and properties, routes RPCs and view state,
-// and its clock (wall-clock seconds since it started) is PhotonNetwork.time.
+// and its clock (wall-clock seconds since it started, times GAME_SPEED) is PhotonNetwork.time.
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Net;
@@ -69,7 +69,7 @@ internal static class PhotonRelay {
 			Peer p = (Peer)link.owner;
 			if (!peers.Contains(p)) return;
 			switch ((string)m[0]) {
-			case "hello": link.Send("welcome", m[1], clock.Elapsed.TotalSeconds); break;
+			case "hello": link.Send("welcome", m[1], PhotonClient.Clock(clock)); break;
 			case "join": Join(p, (string)m[1], (bool)m[2], (bool)m[3], (bool)m[4], (int)m[5], (string)m[6], (Hashtable)m[7]); break;
 			case "leave": Leave(p); link.Send("left"); break;
 			case "props":

@@ -14,6 +14,7 @@ namespace UnityEngine
 		public static int frameCount;
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Component> components = new List<Component>();
+		static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
 		internal static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<Invocation> invokes = new List<Invocation>();
@@ -33,7 +34,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject go in objects) { go.destroyed = true; foreach (Component c in go.comps) c.destroyed = true; }
-			objects.Clear(); components.Clear(); pendingDestroys.Clear(); coroutines.Clear(); invokes.Clear(); scenes.Clear();
+			objects.Clear(); components.Clear(); behaviours.Clear(); pendingDestroys.Clear(); coroutines.Clear(); invokes.Clear(); scenes.Clear();
 			Physics.Clear();
 			global::StandIns.Reset();
 			Resources.Clear();
@@ -87,7 +88,7 @@ namespace UnityEngine
 				Time.inFixed = true;
 				try
 				{
-					foreach (MonoBehaviour b in Behaviours()) if (Runs(b) && b.started) Message(b, "FixedUpdate", null, false);
+					foreach (MonoBehaviour b in Behaviours()) if (b.started && Has(b, "FixedUpdate") && Runs(b)) Message(b, "FixedUpdate", null, false);
 					Physics.Step(Time.fixedDeltaTime);
 					Resume(Coroutine.Wait.Fixed);
 				}
@@ -95,13 +96,13 @@ namespace UnityEngine
 			}
 			foreach (MonoBehaviour b in Behaviours())
 			{
-				if (!Runs(b)) continue;
+				if (b.started ? !Has(b, "Update") || !Runs(b) : !Runs(b)) continue;
 				if (!b.started) { Start(b); if (!Runs(b)) continue; }
 				Message(b, "Update", null, false);
 			}
 			Resume(Coroutine.Wait.Frame);
 			RunInvokes();
-			foreach (MonoBehaviour b in Behaviours()) if (Runs(b) && b.started) Message(b, "LateUpdate", null, false);
+			foreach (MonoBehaviour b in Behaviours()) if (b.started && Has(b, "LateUpdate") && Runs(b)) Message(b, "LateUpdate", null, false);
 			Resume(Coroutine.Wait.EndOfFrame);
 			foreach (KeyValuePair<Object, float> d in pendingDestroys.ToArray())
 				if (d.Value <= Time.time) { pendingDestroys.Remove(d); DestroyNow(d.Key); }
@@ -120,10 +121,9 @@ namespace UnityEngine
 		// ---- lifecycle ----
 		static MonoBehaviour[] Behaviours()
 		{
-			List<MonoBehaviour> l = new List<MonoBehaviour>();
-			foreach (Component c in components) if (c is MonoBehaviour) l.Add((MonoBehaviour)c);
-			return l.ToArray();
+			return behaviours.ToArray();
 		}
+		static bool Has(MonoBehaviour b, string method) { return Methods(b.GetType(), method).Length > 0; }
 		static bool Runs(MonoBehaviour b) { return !b.destroyed && b.enabledFlag && b.awoken && b.go.live; }
 		static void Start(MonoBehaviour b) { b.started = true; Message(b, "Start", null, false); }
 		static void SendAll(string m, object arg, bool hasArg)
@@ -133,6 +133,7 @@ namespace UnityEngine
 		internal static void RegisterComponent(Component c)
 		{
 			components.Add(c);
+			if (c is MonoBehaviour) behaviours.Add((MonoBehaviour)c);
 			if (!c.go.isAsset) Physics.Register(c);
 		}
 		internal static void AwakeEnable(Component c)
@@ -196,6 +197,7 @@ namespace UnityEngine
 			{
 				c.destroyed = true;
 				components.Remove(c);
+				if (c is MonoBehaviour) behaviours.Remove((MonoBehaviour)c);
 				Physics.Unregister(c);
 				if (c is MonoBehaviour) { StopCoroutines((MonoBehaviour)c, null, null); CancelInvoke((MonoBehaviour)c, null); }
 			}

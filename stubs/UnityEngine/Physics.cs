@@ -33,7 +33,7 @@ namespace UnityEngine
 			Dictionary<Rigidbody, List<Collider>> parts = new Dictionary<Rigidbody, List<Collider>>();
 			foreach (Collider c in colliders.ToArray())
 			{
-				if (!Live(c) || !c.enabled) { if (c is WheelCollider) ((WheelCollider)c).grounded = false; continue; }
+				if (!Live(c) || !c.enabled) { if (c is WheelCollider) { ((WheelCollider)c).grounded = false; ((WheelCollider)c).hit = new WheelHit(); } continue; }
 				Rigidbody rb = c.attachedRigidbody;
 				active.Add(c);
 				owners.Add(rb);
@@ -66,15 +66,20 @@ namespace UnityEngine
 			else b.angularVelocity += InverseInertia(t.rotation, inertia, b.torque) * dt;
 			b.velocity *= Mathf.Clamp01(1f - b.drag * dt);
 			b.angularVelocity = Vector3.ClampMagnitude(b.angularVelocity * Mathf.Clamp01(1f - b.angularDrag * dt), maxAngularVelocity);
+			Quaternion settle = Quaternion.identity;
 			if (Lowest(t, parts) <= 1e-3f)
 			{
-				// Standing on the ground: it carries the weight and stops pitch and roll; the tyres hold sideways.
+				// Standing on the ground: it carries the weight and stops pitch and roll (a car less than 60 degrees
+				// off level settles back onto all its wheels); the tyres hold sideways.
 				if (b.velocity.y < 0) b.velocity = new Vector3(b.velocity.x, 0, b.velocity.z);
 				b.angularVelocity = new Vector3(0, b.angularVelocity.y, 0);
+				Vector3 up = t.up;
+				if (up.y > 0.5f && up.y < 0.99999f && HasWheels(parts))
+					settle = Quaternion.AngleAxis(Mathf.Min(Vector3.Angle(up, Vector3.up), 90f * dt), Vector3.Cross(up, Vector3.up));
 				Grip(b, parts, inertia, dt);
 			}
 			Vector3 w = b.angularVelocity, com = b.worldCenterOfMass;
-			Quaternion dq = w.sqrMagnitude > 1e-12f ? Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w) : Quaternion.identity;
+			Quaternion dq = settle * (w.sqrMagnitude > 1e-12f ? Quaternion.AngleAxis(w.magnitude * dt * Mathf.Rad2Deg, w) : Quaternion.identity);
 			Quaternion q = dq * t.rotation;
 			float m = Mathf.Sqrt(Quaternion.Dot(q, q));
 			t.rotation = new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
@@ -87,6 +92,7 @@ namespace UnityEngine
 			}
 		}
 
+		static bool HasWheels(List<Collider> parts) { foreach (Collider c in parts) if (c is WheelCollider) return true; return false; }
 		// Height of the body's lowest point: its wheels (as spheres) if it has any, else its solid boxes, else its origin.
 		static float Lowest(Transform t, List<Collider> parts)
 		{
