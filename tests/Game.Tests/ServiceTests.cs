@@ -182,15 +182,13 @@ public class ServiceTests
 	[Fact]
 	public void Job22_HouseAdvertTogglesByChanceAndTheBannerFollowsTheGarageUntilAdsGo()
 	{
-		// Nothing in the game's scripts holds a house advert: one built as a scene would hold it.
-		Engine.Reset();
-		GameObject go = Scenes.Make("houseAdvert", null, typeof(HouseAdvertController));
-		HouseAdvertController house = go.GetComponent<HouseAdvertController>();
-		Scenes.Fill(house, go, 0);
+		Host.Start();
+		HouseAdvertController house = GameObject.Find("houseAdvert").GetComponent<HouseAdvertController>();
 		UnityEngine.Random.InitState(3);
-		float last = 0f;
+		house.respawnTime = 0.5f;
+		float last = Time.time, end = Time.time + 15f;
 		int toggles = 0;
-		while (Time.time < 600f) {
+		while (Time.time < end) {
 			Engine.Frame();
 			if (house.button.enabled != toggles % 2 > 0) {
 				Assert.True(Time.time - last > house.respawnTime);
@@ -201,7 +199,6 @@ public class ServiceTests
 		// About one check in three (chance 3) toggles it.
 		Assert.InRange(toggles, 2, 12);
 
-		Host.Start();
 		Garage(true);
 		Garage(false);
 		Assert.True(BannerAds.shown);
@@ -219,10 +216,11 @@ public class ServiceTests
 	public void Job23_DeviceSetsQualityOffsetsAndUiScaleFromTheScreen()
 	{
 		GameObject panel = null;
+		// The screen type is read once a process: this start stands for a new process on a 4:3 screen.
+		typeof(Device).GetField("cachedScreenType", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, ScreenType.notCached);
 		Logged(() => Logged(() => {
 			Host.Start();
-			// Nothing in the game's scripts holds one: built as a menu panel would carry it.
-			panel = Scenes.Make("panel", null, typeof(UIResizePerDevice));
+			panel = GameObject.Find("uiRoot");
 			Engine.Frame();
 		}, "SCREEN_HEIGHT", "768"), "SCREEN_WIDTH", "1024");
 		Assert.Equal(4, QualitySettings.GetQualityLevel());
@@ -247,8 +245,7 @@ public class ServiceTests
 	public void Job24_GestureListenerLogsSwipesWhileEnabled()
 	{
 		Host.Start();
-		// Nothing in the game's scripts holds the listener: one built as a scene would hold it.
-		GameObject go = Scenes.Make("gestures", null, typeof(MYCLASSNAME));
+		GameObject go = GameObject.Find("gestures");
 		Assert.Equal(34, Subscribed(go.GetComponent<MYCLASSNAME>()));
 		string log = Logged(() => Host.Say("swipe right 3.5"));
 		Assert.Contains("swipe detected 3.5", log);
