@@ -26,7 +26,9 @@ public static class Program
 		float waitUntil = 0f, speed;
 		if (!float.TryParse(Environment.GetEnvironmentVariable("GAME_SPEED"), out speed) || speed <= 0f)
 			speed = 1f;
-		DateTime last = DateTime.UtcNow;
+		// Frames on a fixed schedule, so the game's time keeps pace with the clock (no catching up after a long stall).
+		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+		double next = 0;
 		while (true) {
 			string line;
 			if (Time.realtimeSinceStartup >= waitUntil && lines.TryDequeue(out line)) {
@@ -37,17 +39,18 @@ public static class Program
 					break;
 			}
 			Engine.Frame();
-			int sleep = (int)(Engine.frameTime * 1000 / speed - (DateTime.UtcNow - last).TotalMilliseconds);
-			if (sleep > 0)
-				Thread.Sleep(sleep);
-			last = DateTime.UtcNow;
+			double now = clock.Elapsed.TotalSeconds;
+			next = Math.Max(next + Engine.frameTime / speed, now - 0.1);
+			if (next > now)
+				Thread.Sleep(TimeSpan.FromSeconds(next - now));
 		}
 		Engine.Quit();
 		return 0;
 	}
 
 	// One typed line: "<object> <message>", "click|press|release <object>", "drag <dx> <dy>",
-	// "swipe <direction> <velocity>", "screen", "wait <seconds>" (handled above) or "quit". False ends the run.
+	// "swipe <direction> <velocity>", "pause", "resume" (the app sent to the background and back), "screen",
+	// "wait <seconds>" (handled above) or "quit". False ends the run.
 	public static bool Command(string line)
 	{
 		string[] w = line.Trim().Split(new[] { ' ' }, 2);
@@ -55,6 +58,10 @@ public static class Program
 			return true;
 		if (w[0] == "quit")
 			return false;
+		if (w[0] == "pause" || w[0] == "resume") {
+			Engine.Pause(w[0] == "pause");
+			return true;
+		}
 		if (w[0] == "screen") {
 			Console.Write(Screen());
 			return true;
