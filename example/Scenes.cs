@@ -177,7 +177,7 @@ public static class Scenes
 
 	static bool IsData(Type t)
 	{
-		return t.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly;
+		return t.IsDefined(typeof(SerializableAttribute), false) && !typeof(UnityEngine.Object).IsAssignableFrom(t) && t.Assembly != typeof(object).Assembly;
 	}
 
 	static object Placeholder(Type t, string name, GameObject owner, int depth, bool useShared)
