@@ -13,19 +13,10 @@ public abstract class UITweener : MonoBehaviour
 	public OnFinished onFinished;
 	float mFactor, mDir = 1f, mWaited;
 
-	public float tweenFactor { get { return mFactor; } }
-
 	public void Play(bool forward)
 	{
 		mDir = forward ? 1f : -1f;
 		enabled = true;
-	}
-
-	public void Reset()
-	{
-		mWaited = 0f;
-		mFactor = mDir < 0f ? 1f : 0f;
-		OnUpdate(mFactor, false);
 	}
 
 	protected void OnEnable() { mWaited = 0f; }

@@ -44,7 +44,6 @@ public class PhotonStream {
 	}
 
 	public bool isWriting { get; private set; }
-	public bool isReading { get { return !isWriting; } }
 	public void SendNext(object obj) { if (isWriting) data.Add(obj); }
 	public object ReceiveNext() { return readPos < data.Count ? data[readPos++] : null; }
 	public object[] ToArray() { return data.ToArray(); }

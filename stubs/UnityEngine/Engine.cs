@@ -21,7 +21,6 @@ namespace UnityEngine
 		static readonly List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>();
 		static readonly Dictionary<string, int> layers = new Dictionary<string, int>();
 		internal static string pendingLevel, loadedLevelName = "";
-		internal static int loadedLevel = -1;
 		static long seq;
 
 		class Invocation { public MonoBehaviour owner; public string name; public double time; public float rate; public bool dead; }
@@ -29,7 +28,6 @@ namespace UnityEngine
 		// ---- host API ----
 		public static void RegisterLayer(string name, int index) { layers[name] = index; }
 		internal static int LayerIndex(string name) { int i; return layers.TryGetValue(name, out i) ? i : -1; }
-		internal static string LayerName(int index) { foreach (KeyValuePair<string, int> p in layers) if (p.Value == index) return p.Key; return ""; }
 
 		public static void Reset()
 		{
@@ -42,7 +40,6 @@ namespace UnityEngine
 			frameCount = 0;
 			mode = Mode.Normal;
 			pendingLevel = null;
-			loadedLevel = -1;
 			loadedLevelName = "";
 			Random.InitState(12345);
 			PlayerPrefs.Load();
@@ -54,7 +51,6 @@ namespace UnityEngine
 
 		public static void RegisterScene(string name, Action build) { scenes.Add(new KeyValuePair<string, Action>(name, build)); }
 		internal static int SceneIndex(string name) { return scenes.FindIndex(s => string.Equals(s.Key, name, StringComparison.OrdinalIgnoreCase)); }
-		internal static string SceneName(int index) { return index >= 0 && index < scenes.Count ? scenes[index].Key : null; }
 
 		public static void LoadScene(string name)
 		{
@@ -62,7 +58,6 @@ namespace UnityEngine
 			if (idx < 0) { Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings."); return; }
 			foreach (GameObject go in objects.ToArray())
 				if (!go.destroyed && !go.isAsset && go.tr.parentT == null && !go.dontDestroy) DestroyNow(go);
-			loadedLevel = idx;
 			loadedLevelName = scenes[idx].Key;
 			Mode old = mode;
 			mode = Mode.Loading;
@@ -334,11 +329,6 @@ namespace UnityEngine
 		{
 			foreach (Invocation i in invokes.ToArray())
 				if (ReferenceEquals(i.owner, b) && (name == null || i.name == name)) { i.dead = true; invokes.Remove(i); }
-		}
-		internal static bool IsInvoking(MonoBehaviour b, string name)
-		{
-			foreach (Invocation i in invokes) if (ReferenceEquals(i.owner, b) && (name == null || i.name == name)) return true;
-			return false;
 		}
 		static void RunInvokes()
 		{

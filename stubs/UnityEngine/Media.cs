@@ -7,7 +7,6 @@ namespace UnityEngine
 {
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 
 	public class Texture : Object
 	{
@@ -87,50 +86,33 @@ namespace UnityEngine
 
 	public class ParticleEmitter : Component
 	{
-		public bool emit = true;
 		public float minSize = 0.1f, maxSize = 0.1f, minEnergy = 3f, maxEnergy = 3f;
 		public Vector3 localVelocity, worldVelocity;
 		public int particleCount;
-		public void Emit() { particleCount++; }
-		public void Emit(int count) { particleCount += count; }
 		public void Emit(Vector3 pos, Vector3 velocity, float size, float energy, Color color) { particleCount++; }
-		public void ClearParticles() { particleCount = 0; }
 	}
 
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, depth;
-		public static Camera main
-		{
-			get
-			{
-				foreach (Object o in FindObjectsOfType(typeof(Camera))) { Camera c = (Camera)o; if (c.enabled && c.gameObject.tag == "MainCamera") return c; }
-				return null;
-			}
-		}
+		public float fieldOfView = 60f;
 	}
 
 	public class Light : Behaviour
 	{
 		public Color color = Color.white;
-		public float intensity = 1f, range = 10f;
+		public float intensity = 1f;
 	}
 
-	public class AudioClip : Object
-	{
-		public float length;
-	}
+	public class AudioClip : Object { }
 
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public bool loop, playOnAwake = true, mute;
-		public float volume = 1f, pitch = 1f, minDistance = 1f, maxDistance = 500f;
+		public bool loop, playOnAwake = true;
+		public float volume = 1f, pitch = 1f, minDistance = 1f;
 		[NonSerialized] bool playing;
-		public bool isPlaying { get { return playing; } }
 		public void Play() { playing = clip != null; Debug.Log("AudioSource.Play " + (clip != null ? clip.name : "(no clip)") + " on " + name); }
 		public void Stop() { playing = false; }
-		public void Pause() { playing = false; }
 		public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
 		public void PlayOneShot(AudioClip c, float volumeScale) { Debug.Log("AudioSource.PlayOneShot " + (c != null ? c.name : "(no clip)") + " on " + name); }
 		internal override void OnEngineEnable() { if (playOnAwake && clip != null) Play(); }
@@ -141,15 +123,12 @@ namespace UnityEngine
 	public class AnimationState
 	{
 		public string name;
-		public float speed = 1f, time, weight, length = 1f;
+		public float speed = 1f, time, weight;
 		public bool enabled;
-		public WrapMode wrapMode;
 	}
 
 	public class Animation : Behaviour, IEnumerable
 	{
-		public bool playAutomatically = true;
-		public WrapMode wrapMode;
 		public List<AnimationState> states = new List<AnimationState>();
 		public List<string> queue = new List<string>();
 		public AnimationState this[string name]
@@ -162,7 +141,6 @@ namespace UnityEngine
 				return n;
 			}
 		}
-		public bool isPlaying { get { foreach (AnimationState s in states) if (s.enabled) return true; return false; } }
 		public bool IsPlaying(string name) { foreach (AnimationState s in states) if (s.name == name) return s.enabled; return false; }
 		public bool Play(string name) { return Play(name, PlayMode.StopSameLayer); }
 		public bool Play(string name, PlayMode mode)
@@ -174,14 +152,10 @@ namespace UnityEngine
 			st.weight = 1f;
 			return true;
 		}
-		public AnimationState PlayQueued(string name) { return PlayQueued(name, QueueMode.CompleteOthers); }
 		public AnimationState PlayQueued(string name, QueueMode mode) { if (mode == QueueMode.PlayNow) Play(name); else queue.Add(name); return this[name]; }
 		public AnimationState CrossFadeQueued(string name, float fadeLength, QueueMode mode) { return PlayQueued(name, mode); }
-		public void CrossFade(string name) { Play(name); }
 		public void Stop() { foreach (AnimationState s in states) { s.enabled = false; s.time = 0; } queue.Clear(); }
-		public void Stop(string name) { AnimationState s = this[name]; s.enabled = false; s.time = 0; }
 		public void Rewind() { foreach (AnimationState s in states) s.time = 0; }
-		public void Rewind(string name) { this[name].time = 0; }
 		public IEnumerator GetEnumerator() { return states.ToArray().GetEnumerator(); }
 	}
 
@@ -189,7 +163,5 @@ namespace UnityEngine
 	{
 		public static Color color = Color.white;
 		public static void DrawSphere(Vector3 center, float radius) { }
-		public static void DrawWireSphere(Vector3 center, float radius) { }
-		public static void DrawLine(Vector3 from, Vector3 to) { }
 	}
 }

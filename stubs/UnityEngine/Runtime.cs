@@ -19,7 +19,6 @@ namespace UnityEngine
 		public static float time { get { return (float)timeD; } }
 		public static float deltaTime { get { return inFixed ? fixedDeltaTime : delta; } }
 		public static float fixedDeltaTime = 0.02f;
-		public static float fixedTime { get { return (float)fixedNow; } }
 		public static float timeScale { get { return scale; } set { scale = Math.Max(0f, value); } }
 		public static float realtimeSinceStartup { get { return (float)real; } }
 		public static int frameCount { get { return Engine.frameCount; } }
@@ -29,7 +28,6 @@ namespace UnityEngine
 	{
 		static System.Random rng = new System.Random(12345);
 		public static void InitState(int seed) { rng = new System.Random(seed); }
-		public static float value { get { return (float)rng.NextDouble(); } }
 		public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
 		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
 	}
@@ -37,11 +35,8 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.Out.WriteLine(message); }
-		public static void Log(object message, Object context) { Log(message); }
 		public static void LogWarning(object message) { Console.Out.WriteLine("WARNING: " + message); }
-		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Console.Out.WriteLine("ERROR: " + message); }
-		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception e)
 		{
 			StringBuilder sb = new StringBuilder("EXCEPTION: " + e.GetType().FullName + ": " + e.Message);
@@ -49,11 +44,7 @@ namespace UnityEngine
 				if (!l.Contains("System.Reflection") && !l.Contains("InvokeStub_")) sb.Append('\n').Append(l.TrimEnd());
 			Console.Out.WriteLine(sb.ToString());
 		}
-		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
 	}
 
 	public static class Application
@@ -63,14 +54,7 @@ namespace UnityEngine
 			if (Engine.SceneIndex(name) < 0) Debug.LogError("Level '" + name + "' (-1) couldn't be loaded because it has not been added to the build settings.");
 			else Engine.pendingLevel = name;
 		}
-		public static void LoadLevel(int index)
-		{
-			string n = Engine.SceneName(index);
-			if (n == null) Debug.LogError("Level '' (" + index + ") couldn't be loaded because it has not been added to the build settings.");
-			else Engine.pendingLevel = n;
-		}
 		public static string loadedLevelName { get { return Engine.loadedLevelName; } }
-		public static int loadedLevel { get { return Engine.loadedLevel; } }
 		public static bool isEditor { get { return false; } }
 		public static int targetFrameRate = -1;
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
@@ -87,7 +71,6 @@ namespace UnityEngine
 	{
 		internal const int defaultLevel = 3;
 		internal static int level = defaultLevel;
-		public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; Debug.Log("QualitySettings level " + index); }
 		public static int GetQualityLevel() { return level; }
 	}
@@ -100,11 +83,7 @@ namespace UnityEngine
 
 	public struct LayerMask
 	{
-		public int value;
 		public static int NameToLayer(string layerName) { return Engine.LayerIndex(layerName); }
-		public static string LayerToName(int layer) { return Engine.LayerName(layer); }
-		public static implicit operator int(LayerMask m) { return m.value; }
-		public static implicit operator LayerMask(int v) { return new LayerMask { value = v }; }
 	}
 
 	public static class PlayerPrefs
@@ -156,17 +135,12 @@ namespace UnityEngine
 		}
 		static T Get<T>(string key, T d) { object v; return D.TryGetValue(key, out v) && v is T ? (T)v : d; }
 		public static int GetInt(string key) { return Get(key, 0); }
-		public static int GetInt(string key, int defaultValue) { return Get(key, defaultValue); }
 		public static float GetFloat(string key) { return Get(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { return Get(key, defaultValue); }
 		public static string GetString(string key) { return Get(key, ""); }
-		public static string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
 		public static void SetInt(string key, int value) { D[key] = value; }
 		public static void SetFloat(string key, float value) { D[key] = value; }
 		public static void SetString(string key, string value) { D[key] = value ?? ""; }
 		public static bool HasKey(string key) { return D.ContainsKey(key); }
-		public static void DeleteKey(string key) { D.Remove(key); }
-		public static void DeleteAll() { D.Clear(); }
 	}
 
 	public static class Resources
@@ -198,15 +172,11 @@ namespace UnityEngine
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 	public sealed class RequireComponent : Attribute
 	{
 		public Type m_Type0, m_Type1, m_Type2;
 		public RequireComponent(Type t0) { m_Type0 = t0; }
 		public RequireComponent(Type t0, Type t1) { m_Type0 = t0; m_Type1 = t1; }
-		public RequireComponent(Type t0, Type t1, Type t2) { m_Type0 = t0; m_Type1 = t1; m_Type2 = t2; }
 	}
 }
