@@ -48,7 +48,7 @@ public static class Program
 		return 0;
 	}
 
-	// One typed line: "<object> <message>", "click|press|release <object>", "drag <dx> <dy>",
+	// One typed line: "<object> <message>", "click|press|release <object>", "drag [<object>] <dx> <dy>",
 	// "swipe <direction> <velocity>", "pause", "resume" (the app sent to the background and back), "screen",
 	// "wait <seconds>" (handled above) or "quit". False ends the run.
 	public static bool Command(string line)
@@ -68,6 +68,13 @@ public static class Program
 		}
 		if (w.Length < 2) {
 			Console.WriteLine("? " + line);
+			return true;
+		}
+		if (w[0] == "drag" && w[1].Split(' ').Length == 3) {
+			string[] a = w[1].Split(' ');
+			GameObject dragged = GameObject.Find(a[0]);
+			if (dragged != null)
+				UICamera.Drag(dragged, new Vector2(float.Parse(a[1]), float.Parse(a[2])));
 			return true;
 		}
 		if (w[0] == "drag" || w[0] == "swipe") {

@@ -189,9 +189,14 @@ public static class Scenes
 			// Made without Make: a placeholder's components are not the scene's shared ones.
 			GameObject go = new GameObject(name);
 			go.transform.parent = owner.transform;
-			foreach (Type k in new[] { typeof(MeshRenderer), prefab ? typeof(MeshFilter) : typeof(BoxCollider),
-				name.StartsWith("flameLight") ? typeof(Light) : name == "loading" ? typeof(TweenColor) : typeof(MeshFilter) })
-				go.AddComponent(k);
+			go.AddComponent<MeshRenderer>();
+			go.AddComponent<MeshFilter>();
+			if (!prefab)
+				go.AddComponent<BoxCollider>();
+			if (name.StartsWith("flameLight"))
+				go.AddComponent<Light>();
+			if (name == "loading")
+				go.AddComponent<TweenColor>();
 			return go;
 		}
 		if (t == typeof(Transform))
