@@ -128,7 +128,7 @@ public static class Scenes
 	}
 
 	// A GameObject with the given components; each component type is shared by the scene's fields.
-	public static GameObject Make(string name, Transform parent, params Type[] components)
+	static GameObject Make(string name, Transform parent, params Type[] components)
 	{
 		GameObject go = new GameObject(name);
 		if (parent != null)
@@ -139,7 +139,7 @@ public static class Scenes
 	}
 
 	// Fills each empty serialized reference of a game script with a placeholder named after its field.
-	public static void Fill(object target, GameObject owner, int depth)
+	static void Fill(object target, GameObject owner, int depth)
 	{
 		if (target == null || depth > 4 || target.GetType().Assembly == typeof(GameObject).Assembly)
 			return;
@@ -258,7 +258,7 @@ public static class Scenes
 	}
 
 	// Class data in its plainest form: eight classes of six cars each, prices rising with the class.
-	public static racingCatagory[] ClassData()
+	static racingCatagory[] ClassData()
 	{
 		racingCatagory[] classes = new racingCatagory[ClassCount];
 		for (int i = 0; i < ClassCount; i++) {
