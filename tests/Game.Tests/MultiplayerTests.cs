@@ -159,9 +159,9 @@ public class MultiplayerTests
 		a.Wait("local lane = 1, challenger lane = 0");
 	}
 
-	// A race from the pre-race screen (auto tap): burnout, both staged, launch after green (PB only if
-	// `bLaunches`). Gives both result screens.
-	static string[] Race(Copy a, Copy b, bool bLaunches = true)
+	// A race from the pre-race screen (auto tap): burnout, both staged, launch after green, but `unfinished` types
+	// `itsLines` instead. Gives both result screens.
+	static string[] Race(Copy a, Copy b, Copy unfinished = null, params string[] itsLines)
 	{
 		Copy[] both = { a, b };
 		int[] from = { a.Mark, b.Mark };
@@ -170,10 +170,12 @@ public class MultiplayerTests
 			c.Say("wait 5.5", "_interface accellPRESS", "wait 0.3", "_interface accellRELEASE");
 		for (int i = 0; i < 2; i++)
 			both[i].Wait(@"RPC OnRemoteMessageReceived\(OnPlayerStage\)", 10, from[i]);
-		for (int i = 0; i < 2 - (bLaunches ? 0 : 1); i++)
-			both[i].Say("wait 2", "_interface accellPRESS");
 		for (int i = 0; i < 2; i++) {
-			both[i].Wait(i == 0 && !bLaunches ? "RPC OnRemotePlayerUnableToFinish" : @"RPC OnResultsReceived\(Finished", 15, from[i]);
+			both[i].Say("wait 2");
+			both[i].Say(both[i] == unfinished ? itsLines : new[] { "_interface accellPRESS" });
+		}
+		for (int i = 0; i < 2; i++) {
+			both[i].Wait(both[1 - i] == unfinished ? "RPC OnRemotePlayerUnableToFinish" : @"RPC OnResultsReceived\(Finished", 15, from[i]);
 			results[i] = both[i].Screen(s => s.Contains("takeWinLabel"), 10);
 			both[i].Say("_interface accellRELEASE");
 		}
@@ -218,6 +220,21 @@ public class MultiplayerTests
 	}
 
 	[Fact]
+	public void Job20_APlayerWhoStopsAfterTheLaunchIsDisqualifiedAtTheFinishLimit()
+	{
+		int port = Copy.FreePort();
+		using Copy a = new Copy("PA", port), b = new Copy("PB", port, Veteran);
+		Meet(a, b);
+		Challenge(a, b);
+		// PA launches at green, then lets go: at dial-in + 9 s it is out, and both copies show the results.
+		string[] r = Race(a, b, a, "_interface accellPRESS", "wait 0.5", "_interface accellRELEASE");
+		Assert.Contains("label: DISQUALIFIED!\n", r[0]); // the HUD message
+		foreach (string screen in r)
+			Assert.EndsWith("label: [ffffff]WINNER\nlabel: [ff0000]DISQUALIFIED\n", Outcome(screen));
+		NoErrors(a, b);
+	}
+
+	[Fact]
 	public void Job21_RematchRaisesThePrizeAndTheWinnerTakesIt()
 	{
 		int port = Copy.FreePort();
@@ -232,7 +249,7 @@ public class MultiplayerTests
 		b.Wait("RPC OnRemoteRequestRematch");
 		b.Say("multiplayerRematchPanel OnNextRoundButtonPressed");
 		a.Screen(s => s.Contains("raceInfoUPPER3: 20"));
-		string[] r = Race(a, b, false);
+		string[] r = Race(a, b, b);
 		Assert.Contains("label: [ff0000]DISQUALIFIED\n", r[0]);
 		Assert.Contains("takeWinLabel: TAKE | $20", r[0]);
 		Assert.Contains("takeWinLabel: CHICKEN | OUT", r[1]);
