@@ -2,11 +2,6 @@ using UnityEngine;
 
 public class VehicleInputRemoteReceiver : VehicleInputBase
 {
-    void Start()
-    {
-        rigidbody.isKinematic = true;
-    }
-
     void OnPhotonSerializeView(PhotonStream stream, PhotonMessageInfo info)
     {
         if (!stream.isWriting)

@@ -4,11 +4,11 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 
-public enum GoEaseType { Linear, QuadIn, QuadOut, QuadInOut }
+public enum GoEaseType { Linear, QuadOut }
 
 public class GoTweenConfig
 {
-	internal class FloatProp { public string name; public float value; public bool isRelative; }
+	internal class FloatProp { public string name; public float value; }
 	internal float delay;
 	internal GoEaseType easeType = GoEaseType.Linear;
 	internal List<FloatProp> props = new List<FloatProp>();
@@ -17,9 +17,9 @@ public class GoTweenConfig
 	public GoTweenConfig setDelay(float seconds) { delay = seconds; return this; }
 	public GoTweenConfig setEaseType(GoEaseType type) { easeType = type; return this; }
 	public GoTweenConfig onComplete(Action<AbstractGoTween> handler) { onCompleteHandler = handler; return this; }
-	public GoTweenConfig floatProp(string propertyName, float endValue, bool isRelative = false)
+	public GoTweenConfig floatProp(string propertyName, float endValue)
 	{
-		props.Add(new FloatProp { name = propertyName, value = endValue, isRelative = isRelative });
+		props.Add(new FloatProp { name = propertyName, value = endValue });
 		return this;
 	}
 }
@@ -62,8 +62,7 @@ public class GoTween : AbstractGoTween
 		for (int i = 0; i < start.Length; i++)
 		{
 			GoTweenConfig.FloatProp p = config.props[i];
-			float end = p.isRelative ? start[i] + p.value : p.value;
-			Access(p.name, start[i] + (end - start[i]) * k);
+			Access(p.name, start[i] + (p.value - start[i]) * k);
 		}
 		if (t >= duration)
 		{
@@ -88,9 +87,7 @@ public class GoTween : AbstractGoTween
 	{
 		switch (type)
 		{
-			case GoEaseType.QuadIn: return t * t;
 			case GoEaseType.QuadOut: return -t * (t - 2f);
-			case GoEaseType.QuadInOut: return t < 0.5f ? 2f * t * t : -2f * t * t + 4f * t - 1f;
 			default: return t;
 		}
 	}

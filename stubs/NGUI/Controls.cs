@@ -42,12 +42,9 @@ public class UISlider : MonoBehaviour
 
 public class UIButtonMessage : MonoBehaviour
 {
-	public enum Trigger { OnClick, OnPress, OnRelease }
 	public GameObject target;
 	public string functionName;
-	public Trigger trigger = Trigger.OnClick;
-	protected void OnClick() { if (enabled && trigger == Trigger.OnClick) Send(); }
-	protected void OnPress(bool pressed) { if (enabled && trigger == (pressed ? Trigger.OnPress : Trigger.OnRelease)) Send(); }
+	protected void OnClick() { if (enabled) Send(); }
 	void Send()
 	{
 		if (string.IsNullOrEmpty(functionName)) return;

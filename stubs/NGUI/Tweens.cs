@@ -3,15 +3,10 @@ using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Style { Once, Loop, PingPong }
 	public delegate void OnFinished(UITweener tween);
-	public Style style = Style.Once;
-	public float delay, duration = 1f;
-	public bool ignoreTimeScale = true;
-	public GameObject eventReceiver;
-	public string callWhenFinished;
+	public float duration = 1f;
 	public OnFinished onFinished;
-	float mFactor, mDir = 1f, mWaited;
+	float mFactor, mDir = 1f;
 
 	public void Play(bool forward)
 	{
@@ -19,24 +14,15 @@ public abstract class UITweener : MonoBehaviour
 		enabled = true;
 	}
 
-	protected void OnEnable() { mWaited = 0f; }
-
 	protected void Update()
 	{
-		float dt = ignoreTimeScale ? Engine.frameTime : Time.deltaTime;
-		if (mWaited < delay) { mWaited += dt; return; }
-		mFactor += (duration > 0f ? dt / duration : 1f) * mDir;
-		if (style == Style.Loop && mFactor > 1f) mFactor -= Mathf.Floor(mFactor);
-		else if (style == Style.PingPong && mFactor > 1f) { mFactor = 2f - mFactor; mDir = -1f; }
-		else if (style == Style.PingPong && mFactor < 0f) { mFactor = -mFactor; mDir = 1f; }
-		if (style == Style.Once && (mFactor >= 1f || mFactor <= 0f))
+		mFactor += (duration > 0f ? Engine.frameTime / duration : 1f) * mDir;
+		if (mFactor >= 1f || mFactor <= 0f)
 		{
 			mFactor = Mathf.Clamp01(mFactor);
 			OnUpdate(mFactor, true);
 			enabled = false;
 			if (onFinished != null) onFinished(this);
-			if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
-				eventReceiver.SendMessage(callWhenFinished, this, SendMessageOptions.DontRequireReceiver);
 		}
 		else OnUpdate(mFactor, false);
 	}
@@ -70,6 +56,5 @@ public class TweenColor : UITweener
 public class TweenScale : UITweener
 {
 	public Vector3 from = Vector3.one, to = Vector3.one;
-	public Vector3 scale { get { return transform.localScale; } set { transform.localScale = value; } }
-	protected override void OnUpdate(float factor, bool isFinished) { scale = Vector3.Lerp(from, to, factor); }
+	protected override void OnUpdate(float factor, bool isFinished) { transform.localScale = Vector3.Lerp(from, to, factor); }
 }

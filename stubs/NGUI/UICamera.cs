@@ -6,7 +6,7 @@ public class UICamera : MonoBehaviour
 	public enum ClickNotification { None, Always, BasedOnDelta }
 	public class MouseOrTouch
 	{
-		public Vector2 delta, totalDelta;
+		public Vector2 delta;
 		public GameObject pressed;
 		public ClickNotification clickNotification = ClickNotification.Always;
 	}
@@ -45,7 +45,6 @@ public class UICamera : MonoBehaviour
 	{
 		if (go == null || !go.activeInHierarchy) return;
 		currentTouch.delta = delta;
-		currentTouch.totalDelta += delta;
 		go.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
 	}
 }

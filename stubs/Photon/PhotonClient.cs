@@ -17,7 +17,6 @@ using Object = UnityEngine.Object;
 public static class PhotonClient {
 	public static bool connected;
 	public static bool inRoom;
-	public static string roomName;
 	public static bool autoJoinLobby = true;
 	public static PhotonPlayer player = new PhotonPlayer(-1, "");
 	public static List<PhotonPlayer> others = new List<PhotonPlayer>();
@@ -95,7 +94,6 @@ public static class PhotonClient {
 		if (!connected && !connecting) return;
 		Drop();
 		Debug.Log("PhotonNetwork: disconnected");
-		Post(() => Say("OnDisconnectedFromPhoton"));
 	}
 
 	static void Drop() {
@@ -110,7 +108,6 @@ public static class PhotonClient {
 
 	static void ClearRoom() {
 		busy = inRoom = false;
-		roomName = null;
 		others.Clear();
 		player.ID = -1;
 	}
@@ -142,7 +139,7 @@ public static class PhotonClient {
 			Debug.Log("PhotonView " + view.viewID + ": RPC " + method + " to " + (toPlayer != null ? toPlayer.ToString() : target.ToString()) + " not sent (not in a room)");
 			return;
 		}
-		link.Send("rpc", view.viewID, method, toPlayer != null ? 3 : (int)target, toPlayer != null ? toPlayer.ID : 0, args ?? new object[0]);
+		link.Send("rpc", view.viewID, method, toPlayer != null ? toPlayer.ID : 0, args ?? new object[0]);
 	}
 
 	static void Handle(object[] m) {
@@ -158,18 +155,16 @@ public static class PhotonClient {
 			break;
 		case "joined":
 			busy = !(inRoom = true);
-			roomName = (string)m[1];
 			player.ID = (int)m[2];
 			others.Clear();
-			foreach (object[] o in (object[])m[4]) others.Add(NewPlayer(o));
-			Debug.Log("PhotonNetwork: joined room " + roomName + " as actor " + player.ID + " with " + others.Count + " other(s)");
-			if ((bool)m[3]) Say("OnCreatedRoom");
+			foreach (object[] o in (object[])m[3]) others.Add(NewPlayer(o));
+			Debug.Log("PhotonNetwork: joined room " + m[1] + " as actor " + player.ID + " with " + others.Count + " other(s)");
 			Say("OnJoinedRoom");
 			break;
 		case "fail":
 			busy = false;
 			Debug.Log("PhotonNetwork: " + ((bool)m[1] ? "create" : "join") + " room failed: " + m[3]);
-			Say((bool)m[1] ? "OnPhotonCreateRoomFailed" : "OnPhotonJoinRoomFailed", new object[] { (short)(int)m[2], m[3] });
+			if (!(bool)m[1]) Say("OnPhotonJoinRoomFailed", new object[] { (short)(int)m[2], m[3] });
 			break;
 		case "left":
 			ClearRoom();
@@ -194,10 +189,10 @@ public static class PhotonClient {
 		case "rpc":
 			if ((v = View((int)m[2])) == null) { Debug.LogWarning("PhotonNetwork: RPC " + m[3] + " for missing PhotonView " + m[2]); break; }
 			Debug.Log("PhotonNetwork: RPC " + m[3] + "(" + string.Join(", ", (object[])m[4]) + ") from actor " + m[1]);
-			v.ExecuteRpc((string)m[3], (object[])m[4], Find((int)m[1]));
+			v.ExecuteRpc((string)m[3], (object[])m[4]);
 			break;
 		case "ser":
-			if ((v = View((int)m[2])) != null && !v.isMine && v.synchronization != ViewSynchronization.Off) v.Serialize(new PhotonStream(false, (object[])m[3]), Find((int)m[1]));
+			if ((v = View((int)m[2])) != null && !v.isMine && v.synchronization != ViewSynchronization.Off) v.Serialize(new PhotonStream(false, (object[])m[3]));
 			break;
 		}
 	}
@@ -209,7 +204,6 @@ public static class PhotonClient {
 		foreach (PhotonPlayer o in others.ToArray()) { others.Remove(o); Say("OnPhotonPlayerDisconnected", o); }
 		connected = connecting = false;
 		ClearRoom();
-		Say("OnDisconnectedFromPhoton");
 	}
 
 	// Owned views with observed components, about ten times a second (called by the pump).
@@ -218,7 +212,7 @@ public static class PhotonClient {
 		foreach (PhotonView v in Object.FindObjectsOfType<PhotonView>()) {
 			if (v.synchronization == ViewSynchronization.Off || v.ownerId != player.ID || v.ObservedComponents == null || v.ObservedComponents.Count == 0) continue;
 			PhotonStream s = new PhotonStream(true, null);
-			v.Serialize(s, player);
+			v.Serialize(s);
 			link.Send("ser", v.viewID, s.ToArray());
 		}
 	}

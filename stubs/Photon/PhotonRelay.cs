@@ -76,13 +76,12 @@ internal static class PhotonRelay {
 				PhotonClient.Merge(p.props, (Hashtable)m[1]);
 				if (p.room != null) foreach (Peer o in p.room.actors) if (o != p) o.link.Send("props", p.actor, m[1]);
 				break;
-			case "rpc": // view, method, target (0 All, 1 Others, 2 MasterClient, 3 the actor given), actor, args
+			case "rpc": // view, method, actor (0: all the others), args
 				if (p.room == null) break;
 				int target = (int)m[3];
-				Peer master = p.room.actors[0];
 				foreach (Peer o in p.room.actors)
-					if (target == 0 || (target == 1 && o != p) || (target == 2 && o == master) || (target == 3 && o.actor == (int)m[4]))
-						o.link.Send("rpc", p.actor, m[1], m[2], m[5]);
+					if (target == 0 ? o != p : o.actor == target)
+						o.link.Send("rpc", p.actor, m[1], m[2], m[4]);
 				break;
 			case "ser": // view, state
 				if (p.room != null) foreach (Peer o in p.room.actors) if (o != p) o.link.Send("ser", p.actor, m[1], m[2]);
@@ -102,8 +101,7 @@ internal static class PhotonRelay {
 		else if (r != null && !r.open) { code = 32764; error = "Game closed"; }
 		else if (r != null && r.max > 0 && r.actors.Count >= r.max) { code = 32765; error = "Game full"; }
 		if (error != null) { p.link.Send("fail", !join, code, error); return; }
-		bool created = r == null;
-		if (created) rooms[name] = r = new Room { name = name, open = open, max = max };
+		if (r == null) rooms[name] = r = new Room { name = name, open = open, max = max };
 		p.name = player;
 		p.props = props;
 		p.actor = r.next++;
@@ -115,7 +113,7 @@ internal static class PhotonRelay {
 			o.link.Send("enter", p.actor, p.name, p.props);
 		}
 		r.actors.Add(p);
-		p.link.Send("joined", name, p.actor, created, list);
+		p.link.Send("joined", name, p.actor, list);
 	}
 
 	static void Leave(Peer p) {

@@ -30,9 +30,9 @@ public class TypedLobby {
 	public static readonly TypedLobby Default = new TypedLobby();
 }
 
-public enum PhotonTargets { All, Others, MasterClient }
+public enum PhotonTargets { Others }
 
-public enum ViewSynchronization { Off, ReliableDeltaCompressed, Unreliable, UnreliableOnChange }
+public enum ViewSynchronization { Off, ReliableDeltaCompressed }
 
 public class PhotonStream {
 	readonly List<object> data;
@@ -49,17 +49,7 @@ public class PhotonStream {
 	public object[] ToArray() { return data.ToArray(); }
 }
 
-public struct PhotonMessageInfo {
-	public PhotonPlayer sender;
-	public double timestamp;
-	public PhotonView photonView;
-
-	public PhotonMessageInfo(PhotonPlayer sender, double timestamp, PhotonView view) {
-		this.sender = sender;
-		this.timestamp = timestamp;
-		photonView = view;
-	}
-}
+public struct PhotonMessageInfo { }
 
 [AttributeUsage(AttributeTargets.Method)]
 public class RPCAttribute : Attribute {

@@ -15,7 +15,7 @@ namespace UnityEngine
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		internal static readonly List<Component> components = new List<Component>();
 		static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
-		internal static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
+		internal static readonly List<Object> pendingDestroys = new List<Object>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<Invocation> invokes = new List<Invocation>();
 		static readonly List<KeyValuePair<string, Action>> scenes = new List<KeyValuePair<string, Action>>();
@@ -44,7 +44,6 @@ namespace UnityEngine
 			Random.InitState(12345);
 			PlayerPrefs.Load();
 			AudioListener.volume = 1f;
-			AudioListener.pause = false;
 			QualitySettings.level = QualitySettings.defaultLevel;
 			Application.targetFrameRate = -1;
 		}
@@ -99,8 +98,7 @@ namespace UnityEngine
 			RunInvokes();
 			foreach (MonoBehaviour b in Behaviours()) if (b.started && Has(b, "LateUpdate") && Runs(b)) Message(b, "LateUpdate", null, false);
 			Resume(Coroutine.Wait.EndOfFrame);
-			foreach (KeyValuePair<Object, float> d in pendingDestroys.ToArray())
-				if (d.Value <= Time.time) { pendingDestroys.Remove(d); DestroyNow(d.Key); }
+			foreach (Object d in pendingDestroys.ToArray()) { pendingDestroys.Remove(d); DestroyNow(d); }
 			if (pendingLevel != null) { string l = pendingLevel; pendingLevel = null; LoadScene(l); }
 		}
 

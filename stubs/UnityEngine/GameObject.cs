@@ -11,7 +11,6 @@ namespace UnityEngine
 		internal Transform tr;
 		internal readonly List<Component> comps = new List<Component>();
 		internal bool selfActive = true, isAsset, dontDestroy;
-		public string tag = "Untagged";
 		public int layer;
 
 		public GameObject(string name, params Type[] components)
@@ -52,7 +51,7 @@ namespace UnityEngine
 		public Component AddComponent(Type t)
 		{
 			foreach (RequireComponent rc in t.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type req in new Type[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+				foreach (Type req in new Type[] { rc.m_Type0, rc.m_Type1 })
 					if (req != null && GetComponent(req) == null) AddComponent(req);
 			Component c = AddRaw(t);
 			if (Engine.mode == Engine.Mode.Normal && live) Engine.AwakeEnable(c);

@@ -29,12 +29,12 @@ namespace UnityEngine
 		public Shader shader;
 		public Color color = Color.white;
 		public Texture mainTexture;
-		public Vector2 mainTextureOffset, mainTextureScale = Vector2.one;
+		public Vector2 mainTextureOffset;
 		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
 		public Material(Material source)
 		{
 			shader = source.shader; color = source.color; mainTexture = source.mainTexture;
-			mainTextureOffset = source.mainTextureOffset; mainTextureScale = source.mainTextureScale; name = source.name;
+			mainTextureOffset = source.mainTextureOffset; name = source.name;
 		}
 	}
 
@@ -88,8 +88,7 @@ namespace UnityEngine
 	{
 		public float minSize = 0.1f, maxSize = 0.1f, minEnergy = 3f, maxEnergy = 3f;
 		public Vector3 localVelocity, worldVelocity;
-		public int particleCount;
-		public void Emit(Vector3 pos, Vector3 velocity, float size, float energy, Color color) { particleCount++; }
+		public void Emit(Vector3 pos, Vector3 velocity, float size, float energy, Color color) { }
 	}
 
 	public class Camera : Behaviour
@@ -110,20 +109,18 @@ namespace UnityEngine
 		public AudioClip clip;
 		public bool loop, playOnAwake = true;
 		public float volume = 1f, pitch = 1f, minDistance = 1f;
-		[NonSerialized] bool playing;
-		public void Play() { playing = clip != null; Debug.Log("AudioSource.Play " + (clip != null ? clip.name : "(no clip)") + " on " + name); }
-		public void Stop() { playing = false; }
+		public void Play() { Debug.Log("AudioSource.Play " + (clip != null ? clip.name : "(no clip)") + " on " + name); }
+		public void Stop() { }
 		public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1f); }
 		public void PlayOneShot(AudioClip c, float volumeScale) { Debug.Log("AudioSource.PlayOneShot " + (c != null ? c.name : "(no clip)") + " on " + name); }
 		internal override void OnEngineEnable() { if (playOnAwake && clip != null) Play(); }
-		internal override void OnEngineDisable() { playing = false; }
 	}
 
 	[Serializable]
 	public class AnimationState
 	{
 		public string name;
-		public float speed = 1f, time, weight;
+		public float speed = 1f, time;
 		public bool enabled;
 	}
 
@@ -149,7 +146,6 @@ namespace UnityEngine
 			queue.Clear();
 			AnimationState st = this[name];
 			st.enabled = true;
-			st.weight = 1f;
 			return true;
 		}
 		public AnimationState PlayQueued(string name, QueueMode mode) { if (mode == QueueMode.PlayNow) Play(name); else queue.Add(name); return this[name]; }

@@ -30,11 +30,10 @@ namespace UnityEngine
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, true, position, rotation); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, false, Vector3.zero, Quaternion.identity); }
 
-		public static void Destroy(Object obj) { Destroy(obj, 0f); }
-		public static void Destroy(Object obj, float t)
+		public static void Destroy(Object obj)
 		{
 			if (!Alive(obj)) return;
-			Engine.pendingDestroys.Add(new KeyValuePair<Object, float>(obj, Time.time + t));
+			Engine.pendingDestroys.Add(obj);
 		}
 		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
 		public static void DontDestroyOnLoad(Object target)
@@ -86,7 +85,6 @@ namespace UnityEngine
 		static GameObject CopyTree(GameObject src, Transform parent, Dictionary<object, object> map, List<KeyValuePair<Component, Component>> pairs)
 		{
 			GameObject g = new GameObject(src.name);
-			g.tag = src.tag;
 			g.layer = src.layer;
 			g.selfActive = src.selfActive;
 			map[src] = g;

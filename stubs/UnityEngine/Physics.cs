@@ -3,13 +3,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+	public enum ForceMode { Force = 0, Acceleration = 5 }
 
 	public static class Physics
 	{
 		internal static readonly List<Rigidbody> bodies = new List<Rigidbody>();
 		internal static readonly List<Collider> colliders = new List<Collider>();
-		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
+		static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
 		const float groundTolerance = 0.05f, maxAngularVelocity = 7f;
 		static HashSet<long> touching = new HashSet<long>();
 		internal static void Register(Component c)
@@ -22,7 +22,7 @@ namespace UnityEngine
 			if (c is Rigidbody) bodies.Remove((Rigidbody)c);
 			else if (c is Collider) colliders.Remove((Collider)c);
 		}
-		internal static void Clear() { bodies.Clear(); colliders.Clear(); touching.Clear(); gravity = new Vector3(0, -9.81f, 0); }
+		internal static void Clear() { bodies.Clear(); colliders.Clear(); touching.Clear(); }
 		static bool Live(Component c) { return Object.Alive(c) && c.go.live; }
 
 		// One fixed step (called by Engine.Frame after FixedUpdate): move the bodies, ground the wheels, send trigger entries.
@@ -61,10 +61,9 @@ namespace UnityEngine
 		{
 			Transform t = b.transform;
 			Vector3 inertia = Inertia(b, parts);
-			b.velocity += (b.force / b.mass + (b.useGravity ? gravity : Vector3.zero)) * dt;
+			b.velocity += (b.force / b.mass + gravity) * dt;
 			if (b.freezeRotation) b.angularVelocity = Vector3.zero;
 			else b.angularVelocity += InverseInertia(t.rotation, inertia, b.torque) * dt;
-			b.velocity *= Mathf.Clamp01(1f - b.drag * dt);
 			b.angularVelocity = Vector3.ClampMagnitude(b.angularVelocity * Mathf.Clamp01(1f - b.angularDrag * dt), maxAngularVelocity);
 			Quaternion settle = Quaternion.identity;
 			if (Lowest(t, parts) <= 1e-3f)
@@ -210,19 +209,12 @@ namespace UnityEngine
 
 	public class Rigidbody : Component
 	{
-		public float mass = 1f, drag, angularDrag = 0.05f;
+		public float mass = 1f, angularDrag = 0.05f;
 		public Vector3 velocity, angularVelocity, centerOfMass;
-		public bool isKinematic, useGravity = true, freezeRotation;
+		public bool isKinematic, freezeRotation;
 		[System.NonSerialized] internal Vector3 force, torque;
 		public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
-		public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force)
-		{
-			if (isKinematic) return;
-			if (mode == ForceMode.Force) force += f;
-			else if (mode == ForceMode.Acceleration) force += f * mass;
-			else if (mode == ForceMode.Impulse) velocity += f / mass;
-			else velocity += f;
-		}
+		public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force) { if (!isKinematic) force += mode == ForceMode.Acceleration ? f * mass : f; }
 		public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddForce(new Vector3(x, y, z), mode); }
 		public void AddRelativeForce(Vector3 f, ForceMode mode = ForceMode.Force) { AddForce(transform.TransformDirection(f), mode); }
 		public void AddTorque(Vector3 t, ForceMode mode = ForceMode.Force) { if (!isKinematic && !freezeRotation) torque += mode == ForceMode.Acceleration ? t * mass : t; }
@@ -253,14 +245,14 @@ namespace UnityEngine
 		internal Vector3 Corner(int i) { return center + Vector3.Scale(size * 0.5f, new Vector3((i & 1) == 0 ? -1 : 1, (i & 2) == 0 ? -1 : 1, (i & 4) == 0 ? -1 : 1)); }
 	}
 
-	public struct JointSpring { public float spring, damper; }
+	public struct JointSpring { public float spring; }
 	public struct WheelFrictionCurve { public float extremumSlip, extremumValue, asymptoteSlip, asymptoteValue, stiffness; }
 	public struct WheelHit { public Vector3 point, normal; public float force; }
 
 	public class WheelCollider : Collider
 	{
 		public float radius = 0.5f, suspensionDistance = 0.1f;
-		public JointSpring suspensionSpring = new JointSpring { spring = 5500f, damper = 1000f };
+		public JointSpring suspensionSpring = new JointSpring { spring = 5500f };
 		public WheelFrictionCurve forwardFriction = new WheelFrictionCurve { extremumSlip = 1f, extremumValue = 20000f, asymptoteSlip = 2f, asymptoteValue = 10000f, stiffness = 1f };
 		public WheelFrictionCurve sidewaysFriction = new WheelFrictionCurve { extremumSlip = 1f, extremumValue = 20000f, asymptoteSlip = 2f, asymptoteValue = 10000f, stiffness = 1f };
 		[System.NonSerialized] internal bool grounded;
