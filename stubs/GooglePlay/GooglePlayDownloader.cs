@@ -5,7 +5,7 @@ using System.IO;
 using UnityEngine;
 
 public static class GooglePlayDownloader {
-	public const string mainFileName = "main.obb";
+	const string mainFileName = "main.obb";
 
 	// null when OBB_DIR is unset or not an existing folder (as with no external storage).
 	public static string GetExpansionFilePath() {

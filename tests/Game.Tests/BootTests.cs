@@ -15,7 +15,7 @@ public class BootTests
 		Assert.False(loader.gameObject.activeSelf);
 
 		// File missing: Loading..., the download is fetched, polling finds it and loads the game.
-		File.Delete(Path.Combine(Host.Dir, GooglePlayDownloader.mainFileName));
+		File.Delete(GooglePlayDownloader.GetMainOBBPath(Host.Dir));
 		Engine.Reset();
 		Scenes.Register();
 		Engine.LoadScene("loader");

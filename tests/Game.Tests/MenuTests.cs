@@ -112,7 +112,7 @@ public class MenuTests
 		Say("drag 0 -10");
 		Transform cam = UI.garageCam.transform;
 		Assert.Equal(80f, cam.eulerAngles.x, 1);
-		Assert.Equal(10f, Vector3.Distance(cam.position, UI.garageCam.target.position), 2);
+		Assert.Equal(10f, (cam.position - UI.garageCam.target.position).magnitude, 2);
 
 		Await("_interface garage_backBTN", () => UI.mainmenuPanel.activeSelf);
 		Assert.Null(GameObject.Find("**spawn** car"));

@@ -20,7 +20,7 @@ sealed class Copy : IDisposable
 	{
 		string dir = Path.Combine(Host.Dir, "mp" + port), prefs = Path.Combine(dir, name + ".txt");
 		Directory.CreateDirectory(dir);
-		File.WriteAllText(Path.Combine(dir, GooglePlayDownloader.mainFileName), "");
+		Host.Expansion(dir);
 		if (savedPrefs != null)
 			File.WriteAllText(prefs, savedPrefs);
 		ProcessStartInfo s = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = dir };

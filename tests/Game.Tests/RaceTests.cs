@@ -62,7 +62,7 @@ public class RaceTests : IDisposable
 		ToGreen();
 		Engine.Run(0.2f);
 		Host.Say("_interface accellPRESS", 0.1f);
-		Assert.True(Car.anim.IsPlaying("launch02"));
+		Assert.True(Car.anim["launch02"].enabled);
 		Assert.InRange(M.burnoutgame_engineBonus, 0.01f, 1f);
 		Assert.False(M.player.blueprintPurchased);
 		ToResult();
