@@ -48,7 +48,7 @@ public static class Program
 		return 0;
 	}
 
-	// One typed line: "<object> <message>", "click|press|release <object>", "drag [<object>] <dx> <dy>",
+	// One typed line: "<object> <message>" (to a UI script's object), "click|press|release <object>", "drag [<object>] <dx> <dy>",
 	// "swipe <direction> <velocity>", "pause", "resume" (the app sent to the background and back), "screen",
 	// "wait <seconds>" (handled above) or "quit". False ends the run.
 	public static bool Command(string line)
@@ -93,9 +93,19 @@ public static class Program
 			UICamera.Click(target);
 		else if (w[0] == "press" || w[0] == "release")
 			UICamera.Press(target, w[0] == "press");
+		else if (!ButtonTarget(target))
+			Console.WriteLine("no button sends to " + w[0]);
 		else
 			target.SendMessage(w[1], SendMessageOptions.DontRequireReceiver);
 		return true;
+	}
+
+	// A typed message stands for a button, so it reaches only an object of the game's UI scripts (the interface, the
+	// multiplayer menus, the HUD, the store menu, the popups...), never Manager, PurchaseManager or another script.
+	static bool ButtonTarget(GameObject go)
+	{
+		MonoBehaviour[] scripts = Array.FindAll(go.GetComponents<MonoBehaviour>(), b => b.GetType().Assembly == typeof(UIController).Assembly);
+		return scripts.Length > 0 && Array.TrueForAll(scripts, b => b.GetType().Name.StartsWith("UI"));
 	}
 
 	// The active labels with their text, one a line.

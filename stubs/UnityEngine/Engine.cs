@@ -41,7 +41,7 @@ namespace UnityEngine
 			mode = Mode.Normal;
 			pendingLevel = null;
 			loadedLevelName = "";
-			Random.InitState(12345);
+			Random.InitState(Environment.TickCount);
 			PlayerPrefs.Load();
 			AudioListener.volume = 1f;
 			QualitySettings.level = QualitySettings.defaultLevel;

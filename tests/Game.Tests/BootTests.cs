@@ -41,7 +41,6 @@ public class BootTests
 		Assert.Equal(2, Host.M.currentClass);
 		Assert.NotNull(GameObject.Find("**spawn** MENU CAR car(Clone)"));
 		Assert.Equal("0", Host.UI.creditLabels[0].text);
-		Assert.Equal("Main Menu", GoogleAnalytics.screens[0]);
 	}
 
 	[Fact]

@@ -199,8 +199,6 @@ public class MenuTests
 	{
 		Host.Start();
 		Say("_interface optionsBTN");
-		Assert.True(UI.checkboxes[0].isChecked);
-		Assert.True(UI.checkboxes[1].isChecked);
 		Say("click checkboxes0", "click checkboxes1", "click checkboxes2", "click checkboxes3");
 		Assert.False(M.gamecenter_active);
 		Assert.False(PlayerPrefsX.GetBool("gamecenter_active"));
@@ -219,6 +217,13 @@ public class MenuTests
 		Say("click tutorialB", "click tutorialC");
 		Assert.False(UI.tutorialC.activeSelf);
 		Assert.False(M.tutorial);
+
+		// After a restart the options show what was saved: Play Games and sound off.
+		Engine.Quit();
+		Host.Start(keepPrefs: true);
+		Say("_interface optionsBTN");
+		Assert.False(UI.checkboxes[0].isChecked);
+		Assert.False(UI.checkboxes[2].isChecked);
 	}
 
 	[Fact]
