@@ -21,6 +21,9 @@ public static class Program
 		reader.IsBackground = true;
 		reader.Start();
 
+		int seed;
+		if (int.TryParse(Environment.GetEnvironmentVariable("RANDOM_SEED"), out seed))
+			UnityEngine.Random.InitState(seed); // a run that repeats; unset, the engine seeds from the clock
 		Scenes.Register();
 		Engine.LoadScene("loader");
 		float waitUntil = 0f, speed;
