@@ -19,19 +19,13 @@ public static class Host
 		PlayerPrefs.path = Path.Combine(Dir, "prefs.txt");
 		if (!keepPrefs)
 			File.Delete(PlayerPrefs.path);
-		Expansion(Dir);
+		Environment.SetEnvironmentVariable("OBB_DIR", Dir);
+		GooglePlayDownloader.FetchOBB();
 		Engine.Reset();
 		Scenes.Register();
 		Engine.LoadScene("loader");
 		if (toMenu)
 			Assert.True(Engine.RunUntil(() => Manager.Instance != null && UIController.Instance.mainmenuPanel.activeSelf, 5f));
-	}
-
-	// The expansion file in dir (the OBB dir from now on), written where and as the downloader stand-in fetches it.
-	public static void Expansion(string dir)
-	{
-		Environment.SetEnvironmentVariable("OBB_DIR", dir);
-		GooglePlayDownloader.FetchOBB();
 	}
 
 	// A typed line of the example, e.g. "_interface mainmenu_raceBTN", then frames for the given seconds.

@@ -19,8 +19,7 @@ sealed class Copy : IDisposable
 	public Copy(string name, int port, string savedPrefs = "")
 	{
 		string dir = Path.Combine(Host.Dir, "mp" + port), prefs = Path.Combine(dir, name + ".txt");
-		Directory.CreateDirectory(dir);
-		Host.Expansion(dir);
+		Directory.CreateDirectory(dir); // the copy's loader fetches the expansion file into it
 		if (savedPrefs != null)
 			File.WriteAllText(prefs, savedPrefs);
 		ProcessStartInfo s = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = dir };
