@@ -227,7 +227,7 @@ public class MultiplayerTests
 		Challenge(a, b);
 		// PA launches at green, then lets go: at dial-in + 9 s it is out, and both copies show the results.
 		string[] r = Race(a, b, a, "_interface accellPRESS", "wait 0.5", "_interface accellRELEASE");
-		Assert.Contains("label: DISQUALIFIED!\n", r[0]); // the HUD message
+		Assert.Matches(@"scoreboard_reaction0: \.\d{3}\n", r[0]); // PA's RT: launched, no red light
 		foreach (string screen in r)
 			Assert.EndsWith("label: [ffffff]WINNER\nlabel: [ff0000]DISQUALIFIED\n", Outcome(screen));
 		NoErrors(a, b);
