@@ -930,7 +930,7 @@ public class Manager : MonoBehaviour
             }
             
             ui.burnoutBar.sliderValue = sliderValue;
-            ui.burnoutPercent.text = (sliderValue * 1.25f).ToString("0.00f%");
+            ui.burnoutPercent.text = (sliderValue * 1.25f).ToString("0.00%");
            
             if (t > prestageLightTime && !prestageLight)
             {

@@ -1336,7 +1336,7 @@ public class UIController : MonoBehaviour {
 
         refreshBurnoutHint();
         burnoutBar.sliderValue = 0;
-        burnoutPercent.text = "0.00f%";
+        burnoutPercent.text = "0.00%";
         
         if (showBlueprinting) {
             show(blueprintingButton);
@@ -1445,8 +1445,8 @@ public class UIController : MonoBehaviour {
             topinfopanel[5].text = m.getPrizeMultiplayer(roundIndex).ToString("N0");
         }
 
-        topinfopanel[6].text = m.getCareerBestET().ToString("0.000f");
-        topinfopanel[7].text = m.getCareerBestSpeed().ToString("000.00f");
+        topinfopanel[6].text = m.getCareerBestET().ToString("0.000");
+        topinfopanel[7].text = m.getCareerBestSpeed().ToString("000.00");
 
         refreshCredits((int)m.credits);
     }

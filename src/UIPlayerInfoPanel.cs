@@ -70,8 +70,8 @@ public class UIPlayerInfoPanel : MonoBehaviour
 		
 		string[] labelText = new string[] {
 			playerInfo.name, // name
-			playerInfo.bestET.ToString("0.000f"), // ET
-			playerInfo.bestSpeed.ToString("0.000f"), // MPH
+			playerInfo.bestET.ToString("0.000"), // ET
+			playerInfo.bestSpeed.ToString("0.000"), // MPH
 			playerInfo.numWins.ToString(), // Wins
 			"[ffffff]" + wins.ToString("00") + "%", // Wins %
 		};
@@ -101,10 +101,10 @@ public class UIPlayerInfoPanel : MonoBehaviour
 		
 		string[] labelText = new string[] { 
 			playerInfo.name, // Name
-			results.reactionTime.ToString("0.000f"), // RT
-			results.elapsedTime.ToString("0.000f"), // ET
-			results.speed.ToString("000.00f"), // SPD
-			totalTime.ToString("0.000f"), // TOTAL TIME
+			results.reactionTime.ToString("0.000"), // RT
+			results.elapsedTime.ToString("0.000"), // ET
+			results.speed.ToString("000.00"), // SPD
+			totalTime.ToString("0.000"), // TOTAL TIME
 			
 		};
 		

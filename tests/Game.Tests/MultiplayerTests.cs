@@ -107,8 +107,8 @@ public class MultiplayerTests
 		int port = Copy.FreePort();
 		using Copy a = new Copy("PA", port), b = new Copy("PB", port, Veteran), c = new Copy("PC", port);
 		Meet(a, b);
-		Assert.Matches("opponentsLabelMessage: TAP TO CHALLENGE\n(.*\n)*labels0: PB\nlabels1: 10.500f\nlabels2: 150.000f\nlabels3: 3\nlabels4: \\[ffffff]75%", a.Screen());
-		Assert.Contains("labels0: PA\nlabels1: 0.000f", b.Screen());
+		Assert.Matches("opponentsLabelMessage: TAP TO CHALLENGE\n(.*\n)*labels0: PB\nlabels1: 10.500\nlabels2: 150.000\nlabels3: 3\nlabels4: \\[ffffff]75%", a.Screen());
+		Assert.Contains("labels0: PA\nlabels1: 0.000\n", b.Screen());
 
 		// PA challenges PB: both busy; PC, coming in, sees them greyed, can't challenge PA.
 		a.Say("wait 0.3", "click PB"); // a panel takes taps from its 11th frame
@@ -135,7 +135,7 @@ public class MultiplayerTests
 		Meet(a, b);
 		a.Say("wait 0.3", "click PB");
 		a.Screen(s => s.Contains("waitingCountdownLabel: "));
-		b.Screen(s => s.Contains("labels0: PB\nlabels1: 0.000f")); // the challenge: PB (left) v PA
+		b.Screen(s => s.Contains("labels0: PB\nlabels1: 0.000\n")); // the challenge: PB (left) v PA
 
 		// PB lets it run 10 s: rejected, both in the lobby, PA's PB panel cooled down for 60 s.
 		a.Wait("Challenger rejected challenge", 20);
@@ -186,7 +186,7 @@ public class MultiplayerTests
 
 	static float[] Times(string screen, string name)
 	{
-		Match m = Regex.Match(screen, "labels0: " + name + @"\nlabels1: ([\d.]+)f\nlabels2: ([\d.]+)f\nlabels3: [\d.]+f\nlabels4: ([\d.]+)f");
+		Match m = Regex.Match(screen, "labels0: " + name + @"\nlabels1: ([\d.]+)\nlabels2: ([\d.]+)\nlabels3: [\d.]+\nlabels4: ([\d.]+)\n");
 		return Array.ConvertAll(new[] { 1, 2, 3 }, i => float.Parse(m.Groups[i].Value, System.Globalization.CultureInfo.InvariantCulture));
 	}
 

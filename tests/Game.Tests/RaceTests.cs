@@ -71,8 +71,8 @@ public class RaceTests : IDisposable
 		Assert.InRange(M.RT, 0.15f, 0.3f);
 		Assert.InRange(M.ET, 5f, 10f);
 		string[] player = Labels(Host.UI.raceinfoPanel.rightLaneInfoPanel), other = Labels(Host.UI.raceinfoPanel.leftLaneInfoPanel);
-		Assert.Equal(new[] { M.RT.ToString("0.000f"), M.ET.ToString("0.000f"), M.speed.ToString("000.00f"), M.TT.ToString("0.000f") }, player[1..]);
-		Assert.Equal(new[] { M.opponent.RT.ToString("0.000f"), M.opponent.ET.ToString("0.000f"), M.opponent.speed.ToString("000.00f"), M.opponent.TT.ToString("0.000f") }, other[1..]);
+		Assert.Equal(new[] { M.RT.ToString("0.000"), M.ET.ToString("0.000"), M.speed.ToString("000.00"), M.TT.ToString("0.000") }, player[1..]);
+		Assert.Equal(new[] { M.opponent.RT.ToString("0.000"), M.opponent.ET.ToString("0.000"), M.opponent.speed.ToString("000.00"), M.opponent.TT.ToString("0.000") }, other[1..]);
 		Assert.True(M.opponent.TT > M.TT);
 		Assert.Equal("[ffffff]LEVEL UP", Host.UI.raceinfoPanel.rightLaneWinLoseButton.label.text);
 		Assert.Equal(credits + prize, (int)M.credits);
