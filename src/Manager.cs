@@ -633,6 +633,10 @@ public class Manager : MonoBehaviour
                 opponent.ET += rand; // randomize by one to five thousandths
             }
 
+            // ET already includes RT here, so it is the total time
+            setTT(getET());
+            opponent.TT = opponent.ET;
+
             if (getET() <= opponent.ET)
             {
                 winner = 1;

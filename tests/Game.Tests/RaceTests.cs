@@ -206,6 +206,8 @@ public class RaceTests : IDisposable
 		Assert.Equal(1, Finish(8f, 0.05f, 7.9f, 0.3f));
 		M.ET_includes_RT = true;
 		Assert.Equal(2, Finish(8f, 0.05f, 7.9f, 0.3f));
+		Assert.Equal(M.ET, M.TT);
+		Assert.Equal(7.9f, M.opponent.TT);
 		M.ET_includes_RT = false;
 		float same = Time.time - (Time.time - 8f);
 		Assert.Equal(1, Finish(8f, 0.2f, same, 0.2f));
