@@ -50,10 +50,11 @@ public class VehicleEnginePlayer : MonoBehaviour
 	[HideInInspector] public float baseEnginePower = 5.3f;
 
     /// <summary>
-    /// Given in miles per hour; Init converts it in place to metres per second before
-    /// EvaluateSpeedToTurn and UpdateDrag read it.
+    /// Given in miles per hour; Init converts it to metres per second in topSpeed, which
+    /// EvaluateSpeedToTurn and UpdateDrag read, so a second Init gives the same value.
     /// </summary>
-    private float topSpeed = 5;
+    private float topSpeedMilesPerHour = 5;
+    private float topSpeed;
     private int numberOfGears = 5;
     private float resetTime = 5f;
 
@@ -274,6 +275,9 @@ public class VehicleEnginePlayer : MonoBehaviour
     {
         // Caches the transform, the rigidbody and the Manager, which every physics method uses. It
         // needs a scene object named "_manager" that has a Manager component.
+        // The spawn poses are recorded once, so each Init's resetPartsToWhereTheySpawned call
+        // returns the body and wheels to them.
+        rememberWherePartsSpawn();
         animT = anim.transform;
         shadowInitPos = groundShadow.transform.localPosition;
         shadowInitRot = groundShadow.transform.localRotation;
@@ -284,9 +288,6 @@ public class VehicleEnginePlayer : MonoBehaviour
 
     public void Init()
     {
-        // Poses are captured first, so the later resetPartsToWhereTheySpawned call returns the
-        // body and wheels to the poses they had when Init began.
-        rememberWherePartsSpawn();
         sound = ((GameObject)transform.gameObject).GetComponent<SoundController>();
 
         loggedStaged = false;
@@ -297,7 +298,7 @@ public class VehicleEnginePlayer : MonoBehaviour
         resetRandomSeed();
         accelerationTimer = Time.time;
         SetupCenterOfMass();
-        topSpeed = Convert_Miles_Per_Hour_To_Meters_Per_Second(topSpeed);
+        topSpeed = Convert_Miles_Per_Hour_To_Meters_Per_Second(topSpeedMilesPerHour);
         SetUpSkidmarks();
         skidmarkAlpha = 1f;
         setupFlames();
@@ -323,7 +324,8 @@ public class VehicleEnginePlayer : MonoBehaviour
         resetPartsToWhereTheySpawned();
         resetGroundShadow();
         anim.Play("idle", PlayMode.StopAll);
-        skidSmokeRenderer.material = skidSmokeMaterials[0];
+        if (skidmarks)
+            skidSmokeRenderer.material = skidSmokeMaterials[0];
         sound.stopTakeOffSound();
     }
 
@@ -500,11 +502,12 @@ public class VehicleEnginePlayer : MonoBehaviour
             return;
         }
 
-        // Only the height follows shadowHeightIndicator, raised by 0.025 so the shadow sits just
-        // above it; x and z keep their current values.
+        // The height follows shadowHeightIndicator, raised by 0.025 so the shadow sits just above
+        // it; x and z keep their current values. The shadow tilts with the indicator's x and z
+        // angles and keeps its own heading.
         groundShadow.transform.position = new Vector3(groundShadow.transform.position.x, shadowHeightIndicator.position.y + 0.25f * 0.1f, groundShadow.transform.position.z);
-        Quaternion decalRot = groundShadow.transform.rotation;
-        decalRot.SetEulerAngles(shadowHeightIndicator.eulerAngles.x, groundShadow.transform.eulerAngles.y, shadowHeightIndicator.eulerAngles.z);
+        Quaternion decalRot = Quaternion.Euler(shadowHeightIndicator.eulerAngles.x, groundShadow.transform.eulerAngles.y, shadowHeightIndicator.eulerAngles.z);
+        groundShadow.transform.rotation = decalRot;
     }
 
     public void Update()
@@ -894,10 +897,11 @@ public class VehicleEnginePlayer : MonoBehaviour
         if (stuckTimer > 0.5f && !car_is_stuck)
         {
             car_is_stuck = true;
-            skidSmokeRenderer.material = skidSmokeMaterials[1];
+            if (skidmarks)
+                skidSmokeRenderer.material = skidSmokeMaterials[1];
             Debug.Log("Stuck car detected");
         }
-        else
+        else if (stuckTimer <= 0.5f)
         {
             car_is_stuck = false;
         }

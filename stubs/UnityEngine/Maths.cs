@@ -101,7 +101,6 @@ namespace UnityEngine
 			}
 			set { this = Euler(value); }
 		}
-		public void SetEulerAngles(float x, float y, float z) { this = Euler(x * Mathf.Rad2Deg, y * Mathf.Rad2Deg, z * Mathf.Rad2Deg); }
 		static float Wrap360(float a) { a %= 360f; if (a < 0) a += 360f; return a >= 359.9999f ? 0 : a; }
 
 		public static Quaternion LookRotation(Vector3 forward) { return LookRotation(forward, Vector3.up); }

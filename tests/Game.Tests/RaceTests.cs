@@ -21,9 +21,11 @@ public class RaceTests : IDisposable
 	static racingCatagory Class2 { get { return M.classes[2]; } }
 
 	// A fresh game, then race, single player, class 2: the pre-race screen with both cars on the line.
-	static void ToStart(int round = 1)
+	static void ToStart(int round = 1, bool skidmarks = true)
 	{
 		Host.Start();
+		if (!skidmarks)
+			UnityEngine.Object.Destroy(GameObject.Find("skidmarks"));
 		UnityEngine.Random.InitState(7);
 		Class2.round = round;
 		Host.Say("_interface mainmenu_raceBTN");
@@ -113,7 +115,7 @@ public class RaceTests : IDisposable
 	[Fact]
 	public void Job8_CarHeldStillWithThePedalDownIsStuckAndTheRaceResets()
 	{
-		ToStart(2);
+		ToStart(2, skidmarks: false); // a scene without skid marks, which the car tolerates
 		ToGreen();
 		Host.Say("_interface accellPRESS", 0.5f);
 		GameObject car = M.player.spawn;
