@@ -42,10 +42,11 @@ public class UIMultiplayerHUDMessage : MonoBehaviour
 
         if(message != label.text)
         {
-            // different message, update and show:
+            // different message, update:
             label.text = message;                        
-            Show();
         }
+        // shown again also when the same message had timed out and been hidden:
+        Show();
         currentMessageTimeout = timeout;
     }
 
