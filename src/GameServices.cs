@@ -56,6 +56,12 @@ public class GameServices : MonoBehaviour
         Login();
 
     }
+
+    void OnDestroy()
+    {
+        GPGManager.authenticationSucceededEvent -= authenticationSucceededEvent;
+        GPGManager.authenticationFailedEvent -= authenticationFailedEvent;
+    }
 	
 	void licenseCheckFailedEvent()
 	{

@@ -759,6 +759,7 @@ public class Manager : MonoBehaviour
         else
         {
             opponent.wins++;
+            lossCount++;
 
             if (getRound() == 4)
             {

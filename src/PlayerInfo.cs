@@ -35,6 +35,9 @@ public class PlayerInfo {
         playerInfo.Add("SP", bestSpeed);
         playerInfo.Add("NW", numWins);
         playerInfo.Add("WP", winsPercentage);
+        playerInfo.Add("CP", careerWinsPercentage);
+        playerInfo.Add("FP", finalsParticipated);
+        playerInfo.Add("FW", finalsWon);
         playerInfo.Add("DI", dialInTime);
 
         playerInfo.Add("CI", selectedClassIndex);

@@ -610,7 +610,7 @@ public class UIMultiplayerController : Photon.MonoBehaviour, IOpponentButtonRece
             {
                 MultiplayerOpponentInfo opp = opponentList[i];
 
-                if (i > maxDisplayedOpponents)
+                if (i >= maxDisplayedOpponents)
                 {
                     // Exceeded max number of displayed opponentsUi, destroy any lobby UI:
                     opp.DestroyLobbyUiPanel();
@@ -1145,6 +1145,8 @@ public class UIMultiplayerController : Photon.MonoBehaviour, IOpponentButtonRece
 
     public IEnumerator BeginRematch()
     {
+        // the rematch is agreed: no auto-request from a timeout started by the remote request
+        StopCoroutine("AcceptRematchTimeout");
         ChangeState(MultiplayerState.AcceptingRematch);
 
 

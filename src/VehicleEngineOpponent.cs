@@ -835,11 +835,12 @@ public class VehicleEngineOpponent : MonoBehaviour {
 	{
 			Vector3 relativeVelocity = t.InverseTransformDirection(r.velocity);
 		
-			// Uses the lower speed limit of the current gear, or 0 in first. Each gear adds 0.1 to
-			// the result, and the remaining fraction is scaled by 1 − 0.1 × gear.
+			// Uses the lower speed limit of the current gear, or 0 in first, and the fraction of the
+			// current gear's span above it. Each gear adds 0.1 to the result, and the fraction is
+			// scaled by 1 − 0.1 × gear.
 			float gearStateValue = currentGear == 0 ? 0 : gearSpeeds[currentGear - 1];
 			
-			return (relativeVelocity.z - gearStateValue) / gearSpeeds[Mathf.FloorToInt(currentGear - gearStateValue)] * (1.0f - currentGear * 0.1f) + currentGear * 0.1f;
+			return (relativeVelocity.z - gearStateValue) / (gearSpeeds[currentGear] - gearStateValue) * (1.0f - currentGear * 0.1f) + currentGear * 0.1f;
 	}
 	
 
