@@ -56,7 +56,7 @@ public static class Scenes
 		Make("gameServices", null, typeof(GameServices)).GetComponent<GameServices>().achievements = Achievements();
 		Make("purchaseManager", null, typeof(PurchaseManager)).GetComponent<PurchaseManager>().items = Items();
 		Make("houseAdvert", null, typeof(HouseAdvertController));
-		Make("gestures", null, typeof(MYCLASSNAME));
+		Make("gestures", null, typeof(GestureListener));
 		Make("uiRoot", null, typeof(UIResizePerDevice));
 		GameObject skid = Make("skidmarks", null, typeof(MeshFilter), typeof(MeshRenderer), typeof(Skidmarks));
 		Make("smoke", skid.transform, typeof(ParticleEmitter), typeof(ParticleRenderer));

@@ -243,11 +243,11 @@ public class ServiceTests
 	{
 		Host.Start();
 		GameObject go = GameObject.Find("gestures");
-		Assert.Equal(34, Subscribed(go.GetComponent<MYCLASSNAME>()));
+		Assert.Equal(34, Subscribed(go.GetComponent<GestureListener>()));
 		string log = Logged(() => Host.Say("swipe right 3.5"));
 		Assert.Contains("swipe detected 3.5", log);
 		go.SetActive(false);
-		Assert.Equal(0, Subscribed(go.GetComponent<MYCLASSNAME>()));
+		Assert.Equal(0, Subscribed(go.GetComponent<GestureListener>()));
 		log = Logged(() => Host.Say("swipe right 3.5"));
 		Assert.DoesNotContain("swipe detected", log);
 	}

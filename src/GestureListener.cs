@@ -1,7 +1,7 @@
 using UnityEngine;
 
 
-public class MYCLASSNAME : MonoBehaviour {
+public class GestureListener : MonoBehaviour {
 	
 	public Manager m;
 	public UIController ui;
