@@ -295,9 +295,9 @@ public class Manager : MonoBehaviour
 
     public void newOpponent()
     {
-        int rand2 = Random.Range(0, classes[currentClass].opponents.Length);
-        opponent = classes[currentClass].opponents[rand2];
-        classes[currentClass].opponentID = rand2;
+        int newOpponentID = Random.Range(0, classes[currentClass].opponents.Length);
+        opponent = classes[currentClass].opponents[newOpponentID];
+        classes[currentClass].opponentID = newOpponentID;
     }
 
     public void saveOpponentData()
@@ -427,11 +427,11 @@ public class Manager : MonoBehaviour
             yield break;
         } 
 
-        double timeAtGreen = Time.time;
+        float timeAtGreen = Time.time;
 
         while (player.controller.throttle == 0)
         {
-            raceController.SetPlayerHasntLaunchedTimer( (float)( Time.time - timeAtGreen ) );
+            raceController.SetPlayerHasntLaunchedTimer( Time.time - timeAtGreen );
             yield return null;
         }
 
@@ -887,8 +887,8 @@ public class Manager : MonoBehaviour
         var forcePlayer = classes[currentClass].burnoutLength * 10000;
         float timeLimit = 3f;
         float beginTime = Time.time;
-        float prestage = 0.85f;
-        float prestageLightTime = beginTime + timeLimit * prestage;
+        float prestageFraction = 0.85f;
+        float prestageLightTime = beginTime + timeLimit * prestageFraction;
         float endTime = beginTime + timeLimit;
         float sliderValue = 0.0f;
         float powerContribution = 0;
@@ -1270,9 +1270,8 @@ public class Manager : MonoBehaviour
         Quaternion r = spawnPoint[spawnPointId].rotation;
 
         #region load PLAYER prefab
-        int num = player.prefabID;
         string classname = classes[currentClass].name;
-        string carstring = classname+" CAR" + num.ToString("00");
+        string carstring = classname+" CAR" + player.prefabID.ToString("00");
 
         var carprefab = (GameObject)Resources.Load(carstring, typeof(GameObject));
         player.spawn = Instantiate(carprefab, t, r) as GameObject;
@@ -1323,8 +1322,7 @@ public class Manager : MonoBehaviour
         string classname = classes[currentClass].name;
 
         #region load OPPONENT prefab
-        int num = opponent.prefabID;
-        string carstring = classname+" NPC" + num.ToString("00");
+        string carstring = classname+" NPC" + opponent.prefabID.ToString("00");
 
         var carprefab = (GameObject)Resources.Load(carstring, typeof(GameObject));
         opponent.spawn = Instantiate(carprefab, t, r) as GameObject;
