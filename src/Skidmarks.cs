@@ -100,7 +100,6 @@ public class Skidmarks : MonoBehaviour
         Vector2[] uvs        = new Vector2[activeNum * 4];
         int[]     triangles  = new int[activeNum * 6];
 
-        int c = activeNum;
         activeNum = 0;
         for (int i = 0; i < numMarks && i < maxMarks; i++)
         {

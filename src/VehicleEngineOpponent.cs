@@ -128,7 +128,7 @@ public class VehicleEngineOpponent : MonoBehaviour {
 
 	//new livery code
 	public GameObject[] liveryParts;
-	private float wheelCount;
+	private float wheelIndex;
 
 	//FLAMES FX
 	public GameObject flameLight;
@@ -353,9 +353,9 @@ public class VehicleEngineOpponent : MonoBehaviour {
 			flameLight.light.intensity=5;
 			flamesGroup.transform.localScale=FlamesScale;
 			// Draws an index from 0 to 13, so flameFrames needs at least 14 entries.
-			int range = UnityEngine.Random.Range(0,14);
+			int frame = UnityEngine.Random.Range(0,14);
 			foreach (Renderer flameSprite in flameSprites) {
-				flameSprite.material.mainTextureOffset=flameFrames[range];
+				flameSprite.material.mainTextureOffset=flameFrames[frame];
 			}
 		} else {
 			flameLight.light.intensity=0;
@@ -391,8 +391,8 @@ public class VehicleEngineOpponent : MonoBehaviour {
                 }
             }
                 // No kicks occur after the car crosses the finish line.
-                int canResetRandomSeed = UnityEngine.Random.Range(0, midRaceKickChance);
-                if (canResetRandomSeed == 0 && !lineCrossed)
+                int kickRoll = UnityEngine.Random.Range(0, midRaceKickChance);
+                if (kickRoll == 0 && !lineCrossed)
                 {
                     resetRandomSeedMidRace();
                 }
@@ -506,16 +506,16 @@ public class VehicleEngineOpponent : MonoBehaviour {
 		gearSpeeds = new float[numberOfGears];
 		
 		// The value for the delta speed (each gear's relative freedom)
-		float test = topSpeed;
+		float remainingSpeed = topSpeed;
 		
         // Calculate the speed limit for each gear
         for(int i = 0; i < numberOfGears; i++)
         {
                 if(i > 0)
-                        gearSpeeds[i] = test / 4.0f + gearSpeeds[i - 1];
+                        gearSpeeds[i] = remainingSpeed / 4.0f + gearSpeeds[i - 1];
                 else
-                        gearSpeeds[i] = test / 4.0f;
-                test -= test / 4.0f;
+                        gearSpeeds[i] = remainingSpeed / 4.0f;
+                remainingSpeed -= remainingSpeed / 4.0f;
         }
         
         // Determine how strong the engine should be at each gear. This is
@@ -524,8 +524,8 @@ public class VehicleEngineOpponent : MonoBehaviour {
         float speedExponent = topSpeed / gearSpeeds[gearSpeeds.Length - 1];
         for(int i = 0; i < numberOfGears; i++)
         {
-                float currentGearSpeed = gearSpeeds[i] * gearSpeeds[i];
-                engineForceValues[i] = currentGearSpeed * speedExponent;
+                float gearSpeedSquared = gearSpeeds[i] * gearSpeeds[i];
+                engineForceValues[i] = gearSpeedSquared * speedExponent;
         }
 	}
 
@@ -559,18 +559,18 @@ public class VehicleEngineOpponent : MonoBehaviour {
 	// Update the graphics of the wheel colliders
 	public void UpdateWheelGraphics(Vector3 relativeVelocity)
 	{
-		wheelCount = -1;
+		wheelIndex = -1;
 		// For each wheel...
 		foreach(Wheel wheelInfo in wheels)
 		{
-			wheelCount++;
+			wheelIndex++;
 			// Create a temporary hit value, then check if the wheel is grounded
-            WheelCollider curWheelFSX = wheelInfo.collider;
+            WheelCollider wheelCollider = wheelInfo.collider;
             WheelHit hit = new WheelHit();
 			// A grounded wheel takes the rigidbody's velocity at the contact point in the wheel
 			// graphic's frame. An airborne wheel keeps its last groundSpeed and only decays
 			// wheelVelo.
-			if (curWheelFSX.GetGroundHit(out hit))
+			if (wheelCollider.GetGroundHit(out hit))
 			{
 				// Determine the velocity of the wheel graphic on the ground
 				wheelInfo.wheelVelo = r.GetPointVelocity(hit.point);
@@ -667,9 +667,9 @@ public class VehicleEngineOpponent : MonoBehaviour {
 	{
 		// Grip drops with the square of lateral speed. At 10 sideways, extremum is 300 − 100 = 200
 		// and asymptote is 150 − 50 = 100, and both reach 0 at about 17.3 sideways.
-		float absoluteVelocity = relativeVelocity.x * relativeVelocity.x;
-		wfc.extremumValue = Mathf.Clamp(300 - absoluteVelocity, 0, 300);
-		wfc.asymptoteValue = Mathf.Clamp(150 - absoluteVelocity / 2, 0, 150);
+		float lateralSpeedSq = relativeVelocity.x * relativeVelocity.x;
+		wfc.extremumValue = Mathf.Clamp(300 - lateralSpeedSq, 0, 300);
+		wfc.asymptoteValue = Mathf.Clamp(150 - lateralSpeedSq / 2, 0, 150);
 		
         foreach (Wheel wheelInfo in wheels)
 		{
@@ -710,10 +710,9 @@ public class VehicleEngineOpponent : MonoBehaviour {
 	}
 
 	public void resetRandomSeedMidRace() {
-		float minMax = midRaceKickStrength;
 		// The kick is only along world z and never positive, so it slows the car. With strength 50
 		// it adds up to −10 acceleration through the 0.2 factor in ApplyThrottle.
-		randomSeed.z = UnityEngine.Random.Range(-minMax, 0);
+		randomSeed.z = UnityEngine.Random.Range(-midRaceKickStrength, 0);
 		playSkiddyAnim();
 	}
 	
@@ -725,9 +724,9 @@ public class VehicleEngineOpponent : MonoBehaviour {
 		// way the vehicle is supposed to drive
 		if (canDrive == true && throttle != 0.0f)
 		{
-			// Steering and driving forces
-			float steeringForce = 0;
-			float drivingForce = 0;
+			// Throttle and brake forces
+			float throttleForce = 0;
+			float brakeForce = 0;
 			
 			// If we are driving the same way we are relatively traveling, use the
 			// current engine power, otherwise use the current gear's power.
@@ -735,14 +734,14 @@ public class VehicleEngineOpponent : MonoBehaviour {
 			{
 				if (handbrake == false)
 				{
-					steeringForce = Mathf.Sign(throttle) * currentEnginePower * r.mass;
+					throttleForce = Mathf.Sign(throttle) * currentEnginePower * r.mass;
 				}
 			}
 			else
 			{
-				drivingForce = Mathf.Sign(throttle) * engineForceValues[0] * r.mass;
+				brakeForce = Mathf.Sign(throttle) * engineForceValues[0] * r.mass;
 			}
-			r.AddForce(randomSeed*0.2f+t.forward*Time.deltaTime* (steeringForce + drivingForce), ForceMode.Acceleration);
+			r.AddForce(randomSeed*0.2f+t.forward*Time.deltaTime* (throttleForce + brakeForce), ForceMode.Acceleration);
 		}
 	}
 	
@@ -754,17 +753,17 @@ public class VehicleEngineOpponent : MonoBehaviour {
 			// The vehicle turns based on the steering, current speed, and current
 			// time.
 			float steeringRadius = 3 / Mathf.Sin((90 - steer * 30) * Mathf.Deg2Rad);
-			float steeringSpeed = EvaluateSpeedToTurn(r.velocity.magnitude);
+			float turnAngle = EvaluateSpeedToTurn(r.velocity.magnitude);
 			
 			// Turn rate follows forward speed over the radius, limited to a tenth of the
 			// speed-based turn value.
-			float torque = Mathf.Clamp(relativeVelocity.z / steeringRadius, (-steeringSpeed / 10), (steeringSpeed / 10));
+			float turnRate = Mathf.Clamp(relativeVelocity.z / steeringRadius, (-turnAngle / 10), (turnAngle / 10));
 			
 			// Apply the turning
 			t.RotateAround(
 			                  t.position + t.right * steeringRadius * steer,
 			                  t.up,
-			                  torque * Mathf.Rad2Deg * Time.deltaTime * steer);
+			                  turnRate * Mathf.Rad2Deg * Time.deltaTime * steer);
 			
 			
 			Vector3 center = t.position + t.right * steeringRadius * steer;
@@ -838,9 +837,9 @@ public class VehicleEngineOpponent : MonoBehaviour {
 			// Uses the lower speed limit of the current gear, or 0 in first, and the fraction of the
 			// current gear's span above it. Each gear adds 0.1 to the result, and the fraction is
 			// scaled by 1 − 0.1 × gear.
-			float gearStateValue = currentGear == 0 ? 0 : gearSpeeds[currentGear - 1];
+			float gearLowerSpeed = currentGear == 0 ? 0 : gearSpeeds[currentGear - 1];
 			
-			return (relativeVelocity.z - gearStateValue) / (gearSpeeds[currentGear] - gearStateValue) * (1.0f - currentGear * 0.1f) + currentGear * 0.1f;
+			return (relativeVelocity.z - gearLowerSpeed) / (gearSpeeds[currentGear] - gearLowerSpeed) * (1.0f - currentGear * 0.1f) + currentGear * 0.1f;
 	}
 	
 

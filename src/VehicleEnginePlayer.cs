@@ -288,7 +288,7 @@ public class VehicleEnginePlayer : MonoBehaviour
 
     public void Init()
     {
-        sound = ((GameObject)transform.gameObject).GetComponent<SoundController>();
+        sound = transform.gameObject.GetComponent<SoundController>();
 
         loggedStaged = false;
         IsDoingBurnout = false;
@@ -340,12 +340,12 @@ public class VehicleEnginePlayer : MonoBehaviour
         // time and ends at exactly 0.
         skidmarkAlpha = 1f;
 
-        float _d = 1f;
+        float alpha = 1f;
 
-        while (_d > 0f)
+        while (alpha > 0f)
         {
-            _d -= Time.deltaTime;
-            skidmarkAlpha = _d;
+            alpha -= Time.deltaTime;
+            skidmarkAlpha = alpha;
             yield return null;
         }
 
@@ -588,12 +588,12 @@ public class VehicleEnginePlayer : MonoBehaviour
             // 0.033 s frame, the float roll spans 0 to 500 and truncates to 0 only below 1, about
             // once in 500 frames. A 0.066 s frame doubles the span, which keeps the chance per
             // second roughly steady.
-            int _d = (int)Random.Range(0, midRaceKickChance * Time.deltaTime / 0.033f);
-            if (_d == 0) resetRandomSeedMidRace();
+            int kickRoll = (int)Random.Range(0, midRaceKickChance * Time.deltaTime / 0.033f);
+            if (kickRoll == 0) resetRandomSeedMidRace();
 
             // currentSpeed is twice the local forward speed, and the stuck and finish checks use
             // this doubled value.
-            currentSpeed = relativeVelocity.z * 2 * 1;
+            currentSpeed = relativeVelocity.z * 2;
 
             if (currentSpeed > maxSpeed)
             {
@@ -722,15 +722,15 @@ public class VehicleEnginePlayer : MonoBehaviour
 			{
 				// Sideways kick and forward drive are applied together as an acceleration; only
 				// the forward part is scaled by the step time.
-				Vector3 forceFinal_1 = kickSeed * _launchKickSideways * deviceSpecificKickOffset + t.forward * Time.deltaTime * (appliedForce - steeringReducer);
-				r.AddForce (forceFinal_1, ForceMode.Acceleration);
+				Vector3 kickAndDriveForce = kickSeed * _launchKickSideways * deviceSpecificKickOffset + t.forward * Time.deltaTime * (appliedForce - steeringReducer);
+				r.AddForce (kickAndDriveForce, ForceMode.Acceleration);
 			}
 
-			int torque = 0;
+			int pitchTorque = 0;
             // The yaw kick uses the raw seed x, not the clamped kickSeed: _launchKickSteering 300
             // with seed x 20 and an offset of 1 gives 6000, rounded to an int. The x torque
             // component is 0.
-            int torqueFinal = Mathf.RoundToInt(_launchKickSteering * randomSeed.x * deviceSpecificKickOffset);
+            int yawTorque = Mathf.RoundToInt(_launchKickSteering * randomSeed.x * deviceSpecificKickOffset);
             
             if (m.crashed)
             {
@@ -744,7 +744,7 @@ public class VehicleEnginePlayer : MonoBehaviour
 
 			if (!clutch) 
 			{
-				r.AddRelativeTorque (torque,torqueFinal, rollTorque);
+				r.AddRelativeTorque (pitchTorque,yawTorque, rollTorque);
 			}
 
         }
@@ -757,12 +757,12 @@ public class VehicleEnginePlayer : MonoBehaviour
             float steering = steer;
             // Turning term 3 / sin(90° - steer*30°), which equals 3 / cos(steer*30°): steer 0
             // gives 3, and full steer 1 gives about 3.46.
-            float speed = 3.0f / Mathf.Sin((90.0f - steering * 30.0f) * Mathf.Deg2Rad);
+            float steeringRadius = 3.0f / Mathf.Sin((90.0f - steering * 30.0f) * Mathf.Deg2Rad);
             float turnAngle = EvaluateSpeedToTurn(r.velocity.magnitude);
             // The yaw rate is forward speed divided by that term, capped at ±turnAngle/10. Steer 1
             // at forward speed 20 gives 5.77, capped to 0.5 when turnAngle is 5, which is about
             // 28.6 degrees per second. The transform is rotated directly rather than by torque.
-            float angleSpeed = Mathf.Clamp(relativeVelocity.z / speed, -turnAngle / 10, turnAngle / 10);
+            float angleSpeed = Mathf.Clamp(relativeVelocity.z / steeringRadius, -turnAngle / 10, turnAngle / 10);
             t.Rotate(Vector3.up * steering * Time.deltaTime * angleSpeed * Mathf.Rad2Deg);
         }
     }
@@ -857,9 +857,9 @@ public class VehicleEnginePlayer : MonoBehaviour
         // A roll between 80 and 280 degrees counts as flipped. The timer adds frame time while the
         // car is flipped and restarts at zero otherwise, so the car must stay over for more than
         // resetTime (5 seconds) before the Manager is told.
-        bool falling = t.localEulerAngles.z > 80f && t.localEulerAngles.z < 280f;
+        bool flipped = t.localEulerAngles.z > 80f && t.localEulerAngles.z < 280f;
 
-        if (falling)
+        if (flipped)
         {
             resetGroundShadow();
             resetTimer += Time.deltaTime;
@@ -927,7 +927,7 @@ public class VehicleEnginePlayer : MonoBehaviour
         resetTimer = 0f;
     }
 
-    int wheelCount;
+    int wheelIndex;
     float[] skidmarkTime;
     /// <summary>
     /// The current kick vector: set by resetRandomSeed in Init and by mid-race re-rolls, decayed in
@@ -945,11 +945,11 @@ public class VehicleEnginePlayer : MonoBehaviour
     public void UpdateWheelGraphics(Vector3 relativeVelocity)
     {
         // Starting at -1 gives the first wheel index 0 in skidmarkTime.
-        wheelCount = -1;
+        wheelIndex = -1;
 
         foreach (Wheel wheel in wheels)
         {
-            wheelCount++;
+            wheelIndex++;
             WheelCollider wheelCollider = wheel.collider;
 
             WheelHit hit;
@@ -968,17 +968,17 @@ public class VehicleEnginePlayer : MonoBehaviour
                 {
                     // Marks are spaced at least 0.02 s apart per wheel; a wheel whose mark chain
                     // broke when it left the ground (lastSkidmark -1) lays one at once.
-                    if (skidmarkTime[wheelCount] < 0.02f && wheel.lastSkidmark != -1)
+                    if (skidmarkTime[wheelIndex] < 0.02f && wheel.lastSkidmark != -1)
                     {
-                        skidmarkTime[wheelCount] += Time.deltaTime;
+                        skidmarkTime[wheelIndex] += Time.deltaTime;
                     }
                     else
                     {
                         // The gap since the last mark sets how far ahead the mark is placed; a
                         // zero gap falls back to this frame's time.
-                        float _skidmarkTime = (skidmarkTime[wheelCount] == 0) ? Time.deltaTime : skidmarkTime[wheelCount];
+                        float markGap = (skidmarkTime[wheelIndex] == 0) ? Time.deltaTime : skidmarkTime[wheelIndex];
 
-                        skidmarkTime[wheelCount] = 0;
+                        skidmarkTime[wheelIndex] = 0;
 
                         // Handbrake on a drive wheel adds slip of 0.3 times the contact speed.
                         // scraping is lateral ground speed beyond 15, and any throttle sets it to
@@ -991,37 +991,37 @@ public class VehicleEnginePlayer : MonoBehaviour
                             scraping = 10f;
                         }
 
-                        Vector3 wheelVelo = t.TransformDirection(skidSmoke.localVelocity) + skidSmoke.worldVelocity;
+                        Vector3 smokeVelocity = t.TransformDirection(skidSmoke.localVelocity) + skidSmoke.worldVelocity;
 
-                        int emitRandomizer = 0;
-                        int emitSingle = 0;
+                        int smokeZOffset = 0;
+                        int emitRoll = 0;
 
                         // Random.Range(1, n) gives a 1 in n - 1 chance of 1, so burnout or stuck
                         // emits on 1 in 3 checks, speed over 10 on 1 in 29, and otherwise 1 in 7.
-                        // emitRandomizer shifts the puff along world z by -1, 10 or 1.
+                        // smokeZOffset shifts the puff along world z by -1, 10 or 1.
                         if (IsDoingBurnout || car_is_stuck)
                         {
-                            emitRandomizer = -1;
-                            emitSingle = Random.Range(1, 4);
+                            smokeZOffset = -1;
+                            emitRoll = Random.Range(1, 4);
                         }
                         else if (relativeVelocity.magnitude > 10)
                         {
-                            emitRandomizer = 10;
-                            emitSingle = Random.Range(1, 30);
+                            smokeZOffset = 10;
+                            emitRoll = Random.Range(1, 30);
                         }
                         else
                         {
-                            emitRandomizer = 1;
-                            emitSingle = Random.Range(1, 8);
+                            smokeZOffset = 1;
+                            emitRoll = Random.Range(1, 8);
                         }
 
                         // Only drive wheels under throttle make smoke. Puff size is scaled by
                         // scraping*0.1 clamped to 0.5..1, so under throttle (scraping 10) puffs
                         // are full size.
-                        if (emitSingle == 1 && wheel.driveWheel && throttle > 0)
+                        if (emitRoll == 1 && wheel.driveWheel && throttle > 0)
                         {
-							skidSmoke.Emit(hit.point + new Vector3(Random.Range(0,0), Random.Range(0,0), emitRandomizer),
-									wheelVelo + wheel.wheelVelo * 0.05f,
+							skidSmoke.Emit(hit.point + new Vector3(Random.Range(0,0), Random.Range(0,0), smokeZOffset),
+									smokeVelocity + wheel.wheelVelo * 0.05f,
 									Random.Range(skidSmoke.minSize, skidSmoke.maxSize) * Mathf.Clamp(scraping * 0.1f, 0.5f, 1),
 									Random.Range(skidSmoke.minEnergy, skidSmoke.maxEnergy),
 									Color.white);
@@ -1037,7 +1037,7 @@ public class VehicleEnginePlayer : MonoBehaviour
                         // to it.
                         if (wheel.driveWheel && distanceTraveled < maxDistSkids)
                         {
-                            wheel.lastSkidmark = skidmarks.AddSkidMark(hit.point + r.velocity * _skidmarkTime * 2f, hit.normal, (scraping * 0.1f + slip) * Mathf.Clamp01(hit.force / wheelCollider.suspensionSpring.spring), 0.6f, wheel.lastSkidmark);
+                            wheel.lastSkidmark = skidmarks.AddSkidMark(hit.point + r.velocity * markGap * 2f, hit.normal, (scraping * 0.1f + slip) * Mathf.Clamp01(hit.force / wheelCollider.suspensionSpring.spring), 0.6f, wheel.lastSkidmark);
                         }
                     }
                 }
