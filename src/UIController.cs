@@ -803,14 +803,14 @@ public class UIController : MonoBehaviour {
     }
 
     public void garage_refreshClass() {
-        bool qualified = m.classes[garageClass].purchased;
+        bool classPurchased = m.classes[garageClass].purchased;
 
         string className = m.classes[garageClass].name.ToUpper();
         string nextClassLevel = (m.classes[garageClass].level + 1).ToString();
         
         garage_className.text = className;
 
-        if (qualified) {
+        if (classPurchased) {
             hide(garage_lockedClass);
         }
         else {
@@ -976,9 +976,8 @@ public class UIController : MonoBehaviour {
         //spawn the car
         Vector3 pos = m.garageVehicleSpawnpoint.position;
         Quaternion rot = m.garageVehicleSpawnpoint.rotation;
-        int tmp = garageCar.prefabID;
         string className = m.classes[garageClass].name;
-        string prefabPath = className + " CAR" + tmp.ToString("00");
+        string prefabPath = className + " CAR" + garageCar.prefabID.ToString("00");
         GameObject prefab = Resources.Load(prefabPath) as GameObject;
         garageCar.spawn = Instantiate(prefab, pos, rot) as GameObject;
         garageCar.spawn.name = "**spawn** "+prefab.name;
@@ -1106,8 +1105,8 @@ public class UIController : MonoBehaviour {
     public IEnumerator buyEngineUpgrade() {
 
         int price = (int)getEnginePrice();
-        float level = (float)m.classes[garageClass].cars[garageCarID].engineLevel;
-        int maxLevel = (int)m.classes[garageClass].cars[garageCarID].maxPipsEngine;
+        float level = m.classes[garageClass].cars[garageCarID].engineLevel;
+        int maxLevel = m.classes[garageClass].cars[garageCarID].maxPipsEngine;
         bool canAfford = m.CanAfford(price);
 
         if (level >= maxLevel) {
@@ -1128,8 +1127,8 @@ public class UIController : MonoBehaviour {
     public IEnumerator buySuperchargerUpgrade() {
 
         int price = (int)getSuperchargerPrice();
-        float level = (float)m.classes[garageClass].cars[garageCarID].superchargerLevel;
-        int maxLevel = (int)m.classes[garageClass].cars[garageCarID].maxPipsSupercharger;
+        float level = m.classes[garageClass].cars[garageCarID].superchargerLevel;
+        int maxLevel = m.classes[garageClass].cars[garageCarID].maxPipsSupercharger;
         bool canAfford = m.CanAfford(price);
 
         if (level >= maxLevel) {
@@ -1150,8 +1149,8 @@ public class UIController : MonoBehaviour {
     public IEnumerator buyTireUpgrade() {
 
         int price = (int)getTirePrice();
-        float level = (float)m.classes[garageClass].cars[garageCarID].tireLevel;
-        int maxLevel = (int)m.classes[garageClass].cars[garageCarID].maxPipsTire;
+        float level = m.classes[garageClass].cars[garageCarID].tireLevel;
+        int maxLevel = m.classes[garageClass].cars[garageCarID].maxPipsTire;
         bool canAfford = m.CanAfford(price);
 
         if (level >= maxLevel) {
@@ -1170,7 +1169,7 @@ public class UIController : MonoBehaviour {
     }
 
     public float getEnginePrice() {
-        float level = (float)m.classes[garageClass].cars[garageCarID].engineLevel;
+        float level = m.classes[garageClass].cars[garageCarID].engineLevel;
         float basePrice = m.classes[garageClass].cars[garageCarID].upgradePriceBase;
         float priceDelta = m.classes[garageClass].cars[garageCarID].upgradePriceDelta;
         float priceIncrease = m.classes[garageClass].cars[garageCarID].upgradePriceIncrease;
@@ -1180,7 +1179,7 @@ public class UIController : MonoBehaviour {
     }
 
     public float getSuperchargerPrice() {
-        float level = (float)m.classes[garageClass].cars[garageCarID].superchargerLevel;
+        float level = m.classes[garageClass].cars[garageCarID].superchargerLevel;
         float basePrice = m.classes[garageClass].cars[garageCarID].upgradePriceBase;
         float priceDelta = m.classes[garageClass].cars[garageCarID].upgradePriceDelta;
         float priceIncrease = m.classes[garageClass].cars[garageCarID].upgradePriceIncrease;
@@ -1190,7 +1189,7 @@ public class UIController : MonoBehaviour {
     }
 
     public float getTirePrice() {
-        float level = (float)m.classes[garageClass].cars[garageCarID].tireLevel;
+        float level = m.classes[garageClass].cars[garageCarID].tireLevel;
         float basePrice = m.classes[garageClass].cars[garageCarID].upgradePriceBase;
         float priceDelta = m.classes[garageClass].cars[garageCarID].upgradePriceDelta;
         float priceIncrease = m.classes[garageClass].cars[garageCarID].upgradePriceIncrease;
@@ -1486,8 +1485,8 @@ public class UIController : MonoBehaviour {
 
     public int getWinsPercentage() {
         int wins = m.getWins();
-        float raceCount = (float)m.classes[m.currentClass].raceCount;
-        float val = Mathf.Clamp(((float)wins / raceCount) * 100f, 0, 100);
+        float raceCount = m.classes[m.currentClass].raceCount;
+        float val = Mathf.Clamp((wins / raceCount) * 100f, 0, 100);
         return Mathf.FloorToInt(val);
     }
 
@@ -1496,9 +1495,9 @@ public class UIController : MonoBehaviour {
     }
 
     public int getCareerWinsPercentage() {
-        float wins = (float)m.getCareerWins();
-        float raceCount = (float)m.getCareerRaceCount();
-        float val = Mathf.Clamp(((float)wins / raceCount) * 100f, 0, 100);
+        float wins = m.getCareerWins();
+        float raceCount = m.getCareerRaceCount();
+        float val = Mathf.Clamp((wins / raceCount) * 100f, 0, 100);
         return Mathf.FloorToInt(val);
     }
 
@@ -1509,9 +1508,9 @@ public class UIController : MonoBehaviour {
     }
 
     public int getOpponentWinsPercentage() {
-        float wins = (float)m.opponent.wins;
-        float raceCount = (float)m.opponent.raceCount;
-        float val = Mathf.Clamp(((float)wins / raceCount) * 100f, 0, 100);
+        float wins = m.opponent.wins;
+        float raceCount = m.opponent.raceCount;
+        float val = Mathf.Clamp((wins / raceCount) * 100f, 0, 100);
         if (val < 1f) {
             val = 0f;
         }
@@ -1523,14 +1522,14 @@ public class UIController : MonoBehaviour {
     }
 
     public string getCareerFirstofflinePercent() {
-        float firstoffline = (float)m.getCareerFirstofflineRaceCount();
+        float raceCount = m.getCareerFirstofflineRaceCount();
 
-        if (firstoffline == 0)
+        if (raceCount == 0)
             return string.Empty;
 
-        float raceCount = m.getCareerFirstoffline();
+        float firstoffline = m.getCareerFirstoffline();
 
-        return ((raceCount / firstoffline) * 100f).ToString("00") + "%";
+        return ((firstoffline / raceCount) * 100f).ToString("00") + "%";
     }
 
     public string getTrackLevel() {
@@ -1592,8 +1591,7 @@ public class UIController : MonoBehaviour {
         int index = (lane == (int)MultiplayerLaneId.Left ? 1 : 0);
 
         if (reaction <= 1) {
-            string temp = reaction.ToString(".000");
-            scoreboard_reaction[index].text = temp;
+            scoreboard_reaction[index].text = reaction.ToString(".000");
         }
     }
 
@@ -1781,8 +1779,8 @@ public class UIController : MonoBehaviour {
         }
         creditsAnimGO = Instantiate(addCreditsAnimPrefab, _parent.position, _parent.rotation) as GameObject;
         creditsAnimGO.transform.localScale = _parent.lossyScale;
-        UILabel pnlAdd = creditsAnimGO.GetComponentInChildren<UILabel>();
-        pnlAdd.text = amount.ToString("N0");
+        UILabel amountLabel = creditsAnimGO.GetComponentInChildren<UILabel>();
+        amountLabel.text = amount.ToString("N0");
         creditsAnimGO.BroadcastMessage("Play", true);
     }
 
@@ -1965,10 +1963,9 @@ public class UIController : MonoBehaviour {
 
     public string getTimeFormatted(float input) {
         int minutes = (int)(input / 60f);
-        int remainder = (int)(input % 60f);
+        int seconds = (int)(input % 60f);
         int milli = (int)((input * 1000) % 1000);
-        string final = string.Format("{0:0}:{1:00}.{2:000}", minutes, remainder, milli);
-        return final;
+        return string.Format("{0:0}:{1:00}.{2:000}", minutes, seconds, milli);
     }
 
     public IEnumerator FadeOutToLoading() {
