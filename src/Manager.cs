@@ -1428,8 +1428,8 @@ public class Manager : MonoBehaviour
         Destroy(track);
 
         trackID = newTrackID;
-        string name = classes[trackID].trackName;
-        GameObject trackprefab = (GameObject)Resources.Load(name, typeof(GameObject));
+        string trackName = classes[trackID].trackName;
+        GameObject trackprefab = (GameObject)Resources.Load(trackName, typeof(GameObject));
         track = Instantiate(trackprefab) as GameObject;
 
         track.name = "**spawn** TRACK "+trackprefab.name;
@@ -1500,8 +1500,8 @@ public class Manager : MonoBehaviour
         float carEnginePower = player.controller.baseEnginePower;
         float upgradesBonus = player.engineUpgradePower * player.engineLevel;
         float superchargerBonus = player.superchargerUpgradePower * player.superchargerLevel;
-        float blueprintBonus = burnoutgame_engineBonus;
-        float beforeBlueprints = carEnginePower + upgradesBonus + superchargerBonus + blueprintBonus;
+        float burnoutBonus = burnoutgame_engineBonus;
+        float beforeBlueprints = carEnginePower + upgradesBonus + superchargerBonus + burnoutBonus;
 
         bool blueprintPurchased = player.blueprintPurchased;
 
@@ -1511,7 +1511,7 @@ public class Manager : MonoBehaviour
         }
         else
         {
-            player.controller.enginePower = carEnginePower + upgradesBonus + superchargerBonus + blueprintBonus;
+            player.controller.enginePower = carEnginePower + upgradesBonus + superchargerBonus + burnoutBonus;
         }
 
         if (blueprintPurchased)
@@ -1548,17 +1548,17 @@ public class Manager : MonoBehaviour
         float reactionMin = opponent.reaction_min;
 
         // variable difficultyFactor
-        float ngl = (float)getLevel();
+        float level = getLevel();
         float diffyCap = classes[currentClass].difficultyLevelCap;
         float trackFactor = classes[currentClass].trackDifficultyFactor;
         float diffyAfterCap = classes[currentClass].difficultyAfterCap;
 
-        float diffyStep = ngl * trackFactor;
+        float diffyStep = level * trackFactor;
 
-        if(ngl > diffyCap)
+        if(level > diffyCap)
         {
             diffyStep = diffyCap * trackFactor;
-            diffyStep += (ngl - diffyCap) * diffyAfterCap;
+            diffyStep += (level - diffyCap) * diffyAfterCap;
         }
 
         opponent.controller.enginePower = rand + diffyStep;
@@ -1747,26 +1747,26 @@ public class Manager : MonoBehaviour
     
     public IEnumerator DelayedAddCredits(int amount, float delay)
     {
-        credits = (int)credits + (int)amount;
+        credits = (int)credits + amount;
         yield return new WaitForSeconds(delay);
         ui.refreshCredits((int)credits);
         
-        ui.creditsAnim((int)amount);
+        ui.creditsAnim(amount);
     }
 
     public void AddCredits(int amount)
     {
-        credits = (int)credits + (int)amount;
+        credits = (int)credits + amount;
         ui.refreshCredits((int)credits);
 
-        ui.creditsAnim((int)amount);
+        ui.creditsAnim(amount);
     }
 
     public void deductCredits(int amount)
     {
-        credits = (int)credits - (int)amount;
+        credits = (int)credits - amount;
         ui.refreshCredits((int)credits);
-        ui.creditsAnim((int)amount * -1);
+        ui.creditsAnim(amount * -1);
     }
 
     public bool CanAfford(int cost)
@@ -1821,26 +1821,26 @@ public class Manager : MonoBehaviour
 
     public int getPrize(int round)
     {
-        float prize2 = classes[currentClass].basePrizeCredits[round];
-        float curve2 = classes[currentClass].prizeCurves[round];
+        float basePrize = classes[currentClass].basePrizeCredits[round];
+        float prizeCurve = classes[currentClass].prizeCurves[round];
         float prize = 0.0f;
         float diffBestPrize;
         float prizeMod;
-        int wins = 0;
+        int roundWins = 0;
         
 
         if(round == 1)
         {
-                prize = curve2*Mathf.Pow(getLevel(), 2) + prize2;
+                prize = prizeCurve*Mathf.Pow(getLevel(), 2) + basePrize;
 
             diffBestPrize = prize - r1MinPrize;
             prizeMod = diffBestPrize / diminishingPrizeWinsCount;
 
-            wins = classes[currentClass].r1winCount;
+            roundWins = classes[currentClass].r1winCount;
 
-            if (wins > 0)
+            if (roundWins > 0)
             {
-                prize -= prizeMod * wins;
+                prize -= prizeMod * roundWins;
             }
 
                 prize = Mathf.Round(prize);
@@ -1850,16 +1850,16 @@ public class Manager : MonoBehaviour
         }
         else if (round == 2) // curve 0.1
         {
-            prize = curve2*Mathf.Pow(getLevel(), 2) + prize2;
+            prize = prizeCurve*Mathf.Pow(getLevel(), 2) + basePrize;
 
             diffBestPrize = prize - r2MinPrize;
             prizeMod = diffBestPrize / diminishingPrizeWinsCount;
 
-            wins = classes[currentClass].r2winCount;
+            roundWins = classes[currentClass].r2winCount;
 
-            if (wins > 0)
+            if (roundWins > 0)
             {
-                prize -= prizeMod * wins;
+                prize -= prizeMod * roundWins;
             }
 
             prize = prize*0.1f;
@@ -1874,16 +1874,16 @@ public class Manager : MonoBehaviour
         }
         else if (round == 3) // curve 0.1
         {
-            prize = curve2*Mathf.Pow(getLevel(), 2) + prize2;
+            prize = prizeCurve*Mathf.Pow(getLevel(), 2) + basePrize;
 
             diffBestPrize = prize - r3MinPrize;
             prizeMod = diffBestPrize / diminishingPrizeWinsCount;
 
-            wins = classes[currentClass].r3winCount;
+            roundWins = classes[currentClass].r3winCount;
 
-            if (wins > 0)
+            if (roundWins > 0)
             {
-                prize -= prizeMod * wins;
+                prize -= prizeMod * roundWins;
             }
 
             prize = prize*0.1f;
@@ -1898,14 +1898,14 @@ public class Manager : MonoBehaviour
         }
         else if (round == 4) // curve 0.01
         {
-            prize = curve2*Mathf.Pow(getLevel(), 2) + prize2;
+            prize = prizeCurve*Mathf.Pow(getLevel(), 2) + basePrize;
             prize = prize*0.01f;
             prize = Mathf.Round(prize);
             prize = prize*100.0f;
         }
         else if(round == 5)
         {
-                prize = curve2*Mathf.Pow(getLevel(), 2) + prize2;
+                prize = prizeCurve*Mathf.Pow(getLevel(), 2) + basePrize;
 
                 prize = Mathf.Round(prize);
         }
@@ -2466,8 +2466,7 @@ public class Manager : MonoBehaviour
 
     public PlayerInfo GetLocalPlayerProperties()
     {
-        var carobj = classes[currentClass];
-        int carID = carobj.carID;
+        int carID = classes[currentClass].carID;
 
         var properties = new PlayerInfo
         {
