@@ -24,26 +24,26 @@ public class MultiplayerRaceController : RaceController {
     public static MultiplayerRaceController Instance { get { return instance; } }
 
     public override void CreateVehicles(PlayerInfo localPlayerInfo, PlayerInfo challengerInfo) {
-        GameObject p1 = Manager.Instance.spawnPlayerVehicle(localPlayerLane);
-        VehicleInputLocal p1Input = p1.AddComponent<VehicleInputLocalSender>();
-        PhotonView p1View = p1.AddComponent<PhotonView>();
-        p1View.viewID = 10 + localPlayerLane;
-        p1View.ownerId = PhotonNetwork.player.ID;
-        p1View.synchronization = ViewSynchronization.ReliableDeltaCompressed;
-        p1View.ObservedComponents = new List<Component>() { p1Input };
-        Manager.SetLayerRecursively(p1, LayerMask.NameToLayer(playerLayer));
+        GameObject localVehicle = Manager.Instance.spawnPlayerVehicle(localPlayerLane);
+        VehicleInputLocal localInput = localVehicle.AddComponent<VehicleInputLocalSender>();
+        PhotonView localView = localVehicle.AddComponent<PhotonView>();
+        localView.viewID = 10 + localPlayerLane;
+        localView.ownerId = PhotonNetwork.player.ID;
+        localView.synchronization = ViewSynchronization.ReliableDeltaCompressed;
+        localView.ObservedComponents = new List<Component>() { localInput };
+        Manager.SetLayerRecursively(localVehicle, LayerMask.NameToLayer(playerLayer));
 
-        GameObject p2 = Manager.Instance.SpawnRemoteOpponentVehicle(opponentLane, challengerInfo.selectedCarID, challengerInfo.selectedClassIndex);
-        VehicleInputRemoteReceiver p2Input = p2.AddComponent<VehicleInputRemoteReceiver>();
-        PhotonView p2View = p2.AddComponent<PhotonView>();
-        p2View.viewID = 10 + opponentLane;
-        p2View.ownerId = ((MultiplayerOpponentInfo)challengerInfo).networkId;
-        p2View.synchronization = ViewSynchronization.ReliableDeltaCompressed;
-        p2View.ObservedComponents = new List<Component>() { p2Input };
-        Manager.SetLayerRecursively(p2, LayerMask.NameToLayer(opponentLayer));
+        GameObject opponentVehicle = Manager.Instance.SpawnRemoteOpponentVehicle(opponentLane, challengerInfo.selectedCarID, challengerInfo.selectedClassIndex);
+        VehicleInputRemoteReceiver opponentInput = opponentVehicle.AddComponent<VehicleInputRemoteReceiver>();
+        PhotonView opponentView = opponentVehicle.AddComponent<PhotonView>();
+        opponentView.viewID = 10 + opponentLane;
+        opponentView.ownerId = ((MultiplayerOpponentInfo)challengerInfo).networkId;
+        opponentView.synchronization = ViewSynchronization.ReliableDeltaCompressed;
+        opponentView.ObservedComponents = new List<Component>() { opponentInput };
+        Manager.SetLayerRecursively(opponentVehicle, LayerMask.NameToLayer(opponentLayer));
 
-        vehicles[localPlayerLane] = p1;
-        vehicles[opponentLane] = p2;
+        vehicles[localPlayerLane] = localVehicle;
+        vehicles[opponentLane] = opponentVehicle;
 
         SetupCentrelineSensors();
 

@@ -53,12 +53,12 @@ public class UILobbyChallengePopup : MonoBehaviour
         rightPanel.HideWaitingBlackout();
     }
     
-    public void SetCountdown(float num) {
+    public void SetCountdown(float timeoutSeconds) {
         if (leftPanel.gameObject.activeInHierarchy)
-            leftPanel.StartCoroutine("WaitingCountdown", num);
+            leftPanel.StartCoroutine("WaitingCountdown", timeoutSeconds);
         
         if (rightPanel.gameObject.activeInHierarchy)
-            rightPanel.StartCoroutine("WaitingCountdown", num);
+            rightPanel.StartCoroutine("WaitingCountdown", timeoutSeconds);
     }
 
     public void Populate(PlayerInfo localPlayer, PlayerInfo opponent) 

@@ -673,9 +673,7 @@ public class UIMultiplayerController : Photon.MonoBehaviour, IOpponentButtonRece
             return;
         }
 
-        string msg =  string.Empty;
-
-        lobbyMenu.challengePopup.SetHeadingText(msg);
+        lobbyMenu.challengePopup.SetHeadingText(string.Empty);
         ChangeState(MultiplayerState.WaitingForChallengeAccept);
 
         lobbyMenu.challengePopup.SetCountdown(acceptChallengeTimeoutSeconds);
@@ -765,10 +763,10 @@ public class UIMultiplayerController : Photon.MonoBehaviour, IOpponentButtonRece
     /// <summary>
     /// RPC fired when an opponent is newly busy or no longer busy in multiplayer
     /// </summary>
-    /// <param name="Id"></param>
-    /// <param name="state"></param>
+    /// <param name="playerId"></param>
+    /// <param name="active"></param>
     [RPC]
-    public void OnRemoteButtonActive(int Id, bool state)
+    public void OnRemoteButtonActive(int playerId, bool active)
     {
         if (opponentList == null || opponentList.Count == 0)
         {
@@ -778,11 +776,11 @@ public class UIMultiplayerController : Photon.MonoBehaviour, IOpponentButtonRece
         }
 
         // Find opponent:
-        MultiplayerOpponentInfo opp = opponentList.Find(o => o.networkId == Id);
+        MultiplayerOpponentInfo opp = opponentList.Find(o => o.networkId == playerId);
 
         if (opp != null && opp.lobbyUiPanel != null)
         {
-            opp.lobbyUiPanel.RequestChangeState(state);
+            opp.lobbyUiPanel.RequestChangeState(active);
         }
     }
 
@@ -791,9 +789,9 @@ public class UIMultiplayerController : Photon.MonoBehaviour, IOpponentButtonRece
     /// <summary>
     /// RPC fired when challenging opponent rejects this player
     /// </summary>
-    /// <param name="Id"></param>
+    /// <param name="playerId"></param>
     [RPC]
-    public void OnRemoteChallengeRejected(int Id)
+    public void OnRemoteChallengeRejected(int playerId)
     {
         if (state == MultiplayerState.WaitingForChallengeAccept)
         {
@@ -802,7 +800,7 @@ public class UIMultiplayerController : Photon.MonoBehaviour, IOpponentButtonRece
 
 
             // Find opponent and disable their button:
-            MultiplayerOpponentInfo opp = opponentList.Find(o => o.networkId == Id);
+            MultiplayerOpponentInfo opp = opponentList.Find(o => o.networkId == playerId);
             if (opp != null)
             {
                 opp.lobbyUiPanel.DisableForOneMin();

@@ -108,10 +108,10 @@ public class UIMultiplayerRematchPanel : MonoBehaviour
 	
 	}
 	
-	public void ShowAutoStartTimeout(int num) {
+	public void ShowAutoStartTimeout(int secondsRemaining) {
 		nextRoundBtnSprite.spriteName = "blank button";
 		nextRoundBtnSprite.color = Color.gray;
-		nextRoundBtnLabel.text = "STARTING IN\n" + num;
+		nextRoundBtnLabel.text = "STARTING IN\n" + secondsRemaining;
 	}
 	
 	

@@ -66,14 +66,14 @@ public class UIPlayerInfoPanel : MonoBehaviour
 	}
 	
 	public void GeneratePreRaceLabels(PlayerInfo playerInfo) {
-		float wins = Mathf.Clamp(playerInfo.winsPercentage, 0.0f, 100.0f);
+		float winsPercent = Mathf.Clamp(playerInfo.winsPercentage, 0.0f, 100.0f);
 		
 		string[] labelText = new string[] {
 			playerInfo.name, // name
 			playerInfo.bestET.ToString("0.000"), // ET
 			playerInfo.bestSpeed.ToString("0.000"), // MPH
 			playerInfo.numWins.ToString(), // Wins
-			"[ffffff]" + wins.ToString("00") + "%", // Wins %
+			"[ffffff]" + winsPercent.ToString("00") + "%", // Wins %
 		};
 		
 		for (int i = 0; i < labels.Length; ++i) {
@@ -159,8 +159,8 @@ public class UIPlayerInfoPanel : MonoBehaviour
 	}
 	
 	private void OnClick() {
-		bool lobbyState = UIMultiplayerController.Instance.state == UIMultiplayerController.MultiplayerState.Lobby;
-		if (enabled && Receiver != null && Info != null && framesSinceDrag > 10 && !cooldown && lobbyState &&
+		bool inLobby = UIMultiplayerController.Instance.state == UIMultiplayerController.MultiplayerState.Lobby;
+		if (enabled && Receiver != null && Info != null && framesSinceDrag > 10 && !cooldown && inLobby &&
 			mode == Mode.active) {
 			Receiver.OnOpponentButtonPressed(Info);
 		}
@@ -183,16 +183,16 @@ public class UIPlayerInfoPanel : MonoBehaviour
 		}
 	}
 	
-	public void RequestChangeState(bool state) {
+	public void RequestChangeState(bool active) {
 		if (!cooldown) {
-			ChangeState (state);
+			ChangeState (active);
 		} else {
 			Debug.Log ("RequestSetButtonState ignored because it is already on cooldown");
 		}
 	}
 	
-	private void ChangeState(bool state) {
-		if (state) {
+	private void ChangeState(bool active) {
+		if (active) {
 			mode = Mode.active;
 			
 			if (greyoutTexture != null) {
