@@ -56,11 +56,11 @@ public class RaceController
                 {
                     if (css.lane == CentrelineSensor.Lane.Right)
                     {
-                        css.messageTarget = vehicles[1].GetComponent <VehicleInputBase>();
+                        css.messageTarget = vehicles[(int)MultiplayerLaneId.Right].GetComponent <VehicleInputBase>();
                     }
                     else if (css.lane == CentrelineSensor.Lane.Left)
                     {
-                        css.messageTarget = vehicles[0].GetComponent <VehicleInputBase>();
+                        css.messageTarget = vehicles[(int)MultiplayerLaneId.Left].GetComponent <VehicleInputBase>();
                     }
                 }
             }

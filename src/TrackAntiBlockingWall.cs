@@ -7,7 +7,7 @@ public class TrackAntiBlockingWall : MonoBehaviour
 
     public Transform[] walls;
 
-    public void Init(int laneId, bool state)
+    public void Init(int laneId, bool active)
     {
         switch (laneId)
         {
@@ -23,7 +23,7 @@ public class TrackAntiBlockingWall : MonoBehaviour
 
         foreach (Transform wall in walls)
         {
-            wall.gameObject.SetActive(state);
+            wall.gameObject.SetActive(active);
         }
     }
 }

@@ -37,8 +37,8 @@ public class TrackInit : MonoBehaviour
         GameBrain.cams.multiplayerIntroCam.Init(camStartPos);
 
         // Multiplayer Cross Race Collider check
-        bool state = !(UIMultiplayerController.Instance.state == UIMultiplayerController.MultiplayerState.Inactive);
+        bool isMultiplayer = !(UIMultiplayerController.Instance.state == UIMultiplayerController.MultiplayerState.Inactive);
         int laneId = UIMultiplayerController.Instance.localPlayerLane;
-        antiBlockingWall.Init(laneId, state);
+        antiBlockingWall.Init(laneId, isMultiplayer);
     }
 }

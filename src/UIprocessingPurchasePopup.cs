@@ -55,7 +55,7 @@ public class UIprocessingPurchasePopup : MonoBehaviour
 	}
 	
 	private IEnumerator delayedCancel(float delay) {
-		yield return new WaitForSeconds ((float) delay);
+		yield return new WaitForSeconds (delay);
 		if (gameObject.activeInHierarchy) {
 			SetAsCancelled ();
 		}
