@@ -70,8 +70,7 @@ public class CAM_multiplayerIntro : MonoBehaviour
         this.transform.rotation = Quaternion.Lerp(this.transform.rotation, target.rotation, Time.deltaTime * speed);
         camera.fieldOfView = target.camera.fieldOfView;
 
-        Color line = Color.blue;
-        Debug.DrawLine(this.transform.position, target.position, line);
+        Debug.DrawLine(this.transform.position, target.position, Color.blue);
 
         float diff = (this.transform.position - target.position).sqrMagnitude;
 

@@ -18,10 +18,10 @@ public static class Device
 
     public static float GetDeviceKickOffset()
     {
-        int type = Device.GetDeviceGraphicsLevel();
+        int graphicsLevel = Device.GetDeviceGraphicsLevel();
 
         float val = 0f;
-        switch (type)
+        switch (graphicsLevel)
         {
             case 0: val = 0.01f; break;
             case 1: val = 0.3f; break;
@@ -32,10 +32,10 @@ public static class Device
 
     public static float GetSteeringOffset()
     {
-        int type = Device.GetDeviceGraphicsLevel();
+        int graphicsLevel = Device.GetDeviceGraphicsLevel();
 
         float val = 0f;
-        switch (type)
+        switch (graphicsLevel)
         {
             case 0: val = 0.60f; break;
             case 1: val = 0.75f; break;
@@ -87,12 +87,12 @@ public static class Device
 
     public static int GetDeviceGraphicsLevel()
     {
-        int type = 4; //ipodtwo
+        int level = 4; //ipodtwo
         if (Application.isEditor)
         {
-            type = 5; //editor
+            level = 5; //editor
         }
 
-        return type;
+        return level;
     }
 }

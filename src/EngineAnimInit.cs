@@ -2,8 +2,6 @@ using UnityEngine;
 
 public class EngineAnimInit : MonoBehaviour
 {
-    public EngineAnimInit() { }
-
 	void Awake ()
     {
         this.transform.eulerAngles = new Vector3(270, this.transform.eulerAngles.y, this.transform.eulerAngles.z);

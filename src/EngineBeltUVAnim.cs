@@ -2,8 +2,6 @@ using UnityEngine;
 
 public class EngineBeltUVAnim : MonoBehaviour
 {
-    public EngineBeltUVAnim() { }
-
 	void Update ()
     {
         float value = Time.time * 1.5f;

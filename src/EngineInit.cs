@@ -2,6 +2,4 @@ using UnityEngine;
 
 public class EngineInit : MonoBehaviour
 {
-    public EngineInit() { }
-
 }

@@ -102,10 +102,10 @@ public class GameServices : MonoBehaviour
     // Submit stats to game services
 
     // Submit a single achievement by its index. Each achievement's index is its position in the list assigned in the Unity inspector.
-    void SubmitAchievement(int Id) 
+    void SubmitAchievement(int index) 
     {
 		
-        string achievement_id = achievements[Id].playGameServicesId;
+        string achievement_id = achievements[index].playGameServicesId;
 		
 		PlayGameServices.unlockAchievement(achievement_id, true);
 		
@@ -139,19 +139,19 @@ public class GameServices : MonoBehaviour
         long races = Mathf.RoundToInt(Manager.Instance.getCareerRaceCount());
         PlayGameServices.submitScore("LEADERBOARD_RACE_COUNT_ID", races, string.Empty);
 					
-        PlayGameServices.submitScore("LEADERBOARD_MULTIPLAYER_WINS_ID", (long)(int)Manager.Instance.multiplayerWins, string.Empty);
-        PlayGameServices.submitScore("LEADERBOARD_WINS_ID", (long)Manager.Instance.wins, string.Empty);
+        PlayGameServices.submitScore("LEADERBOARD_MULTIPLAYER_WINS_ID", (int)Manager.Instance.multiplayerWins, string.Empty);
+        PlayGameServices.submitScore("LEADERBOARD_WINS_ID", Manager.Instance.wins, string.Empty);
 
-        PlayGameServices.submitScore("LEADERBOARD_CREDITS_ID", (long)(int)Manager.Instance.credits, string.Empty);
+        PlayGameServices.submitScore("LEADERBOARD_CREDITS_ID", (int)Manager.Instance.credits, string.Empty);
 
-        PlayGameServices.submitScore("LEADERBOARD_CLASS0_LEVEL_ID", (long)(Manager.Instance.classes[0].level+1), string.Empty);
-        PlayGameServices.submitScore("LEADERBOARD_CLASS1_LEVEL_ID", (long)(Manager.Instance.classes[1].level+1), string.Empty);
-        PlayGameServices.submitScore("LEADERBOARD_CLASS2_LEVEL_ID", (long)(Manager.Instance.classes[2].level+1), string.Empty);
-        PlayGameServices.submitScore("LEADERBOARD_CLASS3_LEVEL_ID", (long)(Manager.Instance.classes[3].level+1), string.Empty);
-        PlayGameServices.submitScore("LEADERBOARD_CLASS4_LEVEL_ID", (long)(Manager.Instance.classes[4].level+1), string.Empty);
-        PlayGameServices.submitScore("LEADERBOARD_CLASS5_LEVEL_ID", (long)(Manager.Instance.classes[5].level+1), string.Empty);
-        PlayGameServices.submitScore("LEADERBOARD_CLASS6_LEVEL_ID", (long)(Manager.Instance.classes[6].level+1), string.Empty);
-        PlayGameServices.submitScore("LEADERBOARD_CLASS7_LEVEL_ID", (long)(Manager.Instance.classes[7].level+1), string.Empty);
+        PlayGameServices.submitScore("LEADERBOARD_CLASS0_LEVEL_ID", Manager.Instance.classes[0].level+1, string.Empty);
+        PlayGameServices.submitScore("LEADERBOARD_CLASS1_LEVEL_ID", Manager.Instance.classes[1].level+1, string.Empty);
+        PlayGameServices.submitScore("LEADERBOARD_CLASS2_LEVEL_ID", Manager.Instance.classes[2].level+1, string.Empty);
+        PlayGameServices.submitScore("LEADERBOARD_CLASS3_LEVEL_ID", Manager.Instance.classes[3].level+1, string.Empty);
+        PlayGameServices.submitScore("LEADERBOARD_CLASS4_LEVEL_ID", Manager.Instance.classes[4].level+1, string.Empty);
+        PlayGameServices.submitScore("LEADERBOARD_CLASS5_LEVEL_ID", Manager.Instance.classes[5].level+1, string.Empty);
+        PlayGameServices.submitScore("LEADERBOARD_CLASS6_LEVEL_ID", Manager.Instance.classes[6].level+1, string.Empty);
+        PlayGameServices.submitScore("LEADERBOARD_CLASS7_LEVEL_ID", Manager.Instance.classes[7].level+1, string.Empty);
 
 
         // Fastest by class:

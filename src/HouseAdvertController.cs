@@ -16,8 +16,7 @@ public class HouseAdvertController : MonoBehaviour {
 	
 	void Start () 
 	{
-		float t = Time.time;
-		advertTime = t;
+		advertTime = Time.time;
 		
 		button.enabled = false;
 	}
