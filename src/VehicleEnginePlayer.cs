@@ -650,7 +650,7 @@ public class VehicleEnginePlayer : MonoBehaviour
 
         // Once the car is past z -10, an unchanged z between two physics steps sets loggedStaged,
         // which Init clears.
-        float zTravel = base.transform.position.z;
+        float zTravel = transform.position.z;
 
         if (zTravel > -10f)
         {
@@ -772,8 +772,8 @@ public class VehicleEnginePlayer : MonoBehaviour
         // Each step, burnoutForce moves 15% toward -1700 times the world z velocity, so any
         // forward creep is pushed back: from 1000 at z velocity 1, the target is -1700 and the
         // next force is 595.
-        burnoutForce = Mathf.Lerp(burnoutForce, -base.rigidbody.velocity.z * 1700, 0.15f);
-        base.rigidbody.AddForce(0f, 0f, burnoutForce);
+        burnoutForce = Mathf.Lerp(burnoutForce, -rigidbody.velocity.z * 1700, 0.15f);
+        rigidbody.AddForce(0f, 0f, burnoutForce);
     }
 
     public void StopBurnout(float finalEnginePower, float frictionMultiplier, float kickStrengthPercentReduction)
@@ -781,7 +781,7 @@ public class VehicleEnginePlayer : MonoBehaviour
         IsDoingBurnout = false;
         // Velocity is zeroed before the race values are set, so the car leaves the burnout at rest
         // with its final engine power, grip and kick strength.
-        base.rigidbody.velocity = Vector3.zero;
+        rigidbody.velocity = Vector3.zero;
         enginePower = finalEnginePower;
         setupFriction(frictionMultiplier);
         setKickStrengthMultiplier(kickStrengthPercentReduction);
